@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using ZENLEREX.Win.Common;
 using ZENLEREX.Win.Frm;
-using ZENLEREX.Client.Cwzz.CashFlowAdjust;
 
 namespace ZENLEREX.Client.Cwzz
 {

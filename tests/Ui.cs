@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using ZENLEREX.Win.Common;
+using ZENLEREX.Win.Frm;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZENLEREX.Tests
+{
+	// Test helper: a fresh copy of the seed for each test, toolbar presses, and answers to modal windows from a timer.
+	public static class Ui
+	{
+		public static List<string> Messages = new List<string>();
+		private static Queue<Func<Form, bool>> Steps = new Queue<Func<Form, bool>>();
+		private static List<Form> Seen = new List<Form>();
+		private static Timer Timer;
+
+		public static void Start(string User = "admin", string Company = "01")
+		{
+			string Data = Path.Combine(Path.GetTempPath(), "erp" + Guid.NewGuid().ToString("N") + ".xml");
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(StaticVariable).Assembly.Location), "ErpData.xml"), Data);
+			StaticVariable.sZENLEREXWebService = new ZENLEREXWebService(Data) { UserCode = User };
+			StaticVariable.OperationUserCode = User;
+			StaticVariable.OperationUserName = User == "admin" ? "系统管理员" : User;
+			StaticVariable.OperationCompanyID = Company;
+			StaticVariable.OperationCompanyName = "总公司";
+			StaticVariable.NewDateTime = "2026-12-14";
+			StaticVariable.ForeignCurrCode = "RMB";
+			StaticVariable.RefreshAccInformation();
+			Messages.Clear();
+			Steps.Clear();
+			foreach (Form f in Application.OpenForms) Seen.Add(f);
+			if (Timer == null)
+			{
+				Timer = new Timer { Interval = 100 };
+				Timer.Tick += Tick;
+				Timer.Start();
+			}
+		}
+
+		// Queue answers: a button text ("Yes", "OK", "No") for a message box, or an action on the next modal form.
+		public static void Answer(params object[] Answers)
+		{
+			foreach (object a in Answers)
+				Steps.Enqueue(a as Func<Form, bool> ?? (f => Click(f, (string)a)));
+		}
+
+		private static void Tick(object sender, EventArgs e)
+		{
+			foreach (Form f in Application.OpenForms)
+			{
+				if (Seen.Contains(f) || !f.Modal || !f.Visible) continue;
+				Seen.Add(f);
+				FieldInfo Text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+				if (Text != null) Messages.Add((string)Text.GetValue(f));
+				if (Steps.Count > 0 && Steps.Dequeue()(f)) return;
+				Messages.Add("unanswered: " + f.Text);
+				f.DialogResult = DialogResult.Cancel;
+				return;
+			}
+		}
+
+		public static bool Click(Control Parent, string Text)
+		{
+			foreach (Control c in Parent.Controls)
+			{
+				if (c is Button && (c.Text == Text || c.Name == Text)) { ((Button)c).PerformClick(); return true; }
+				if (Click(c, Text)) return true;
+			}
+			return false;
+		}
+
+		// Press a toolbar button by its Tag, as a click would.
+		public static void Press(FrmBase Form, string Tag)
+		{
+			ToolBar Bar = (ToolBar)typeof(FrmBase).GetField("toolBarBase", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+			foreach (ToolBarButton b in Bar.Buttons)
+				if ((string)b.Tag == Tag)
+					typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Bar, new object[] { new ToolBarButtonClickEventArgs(b) });
+			Pump();
+		}
+
+		public static void Pump()
+		{
+			for (int i = 0; i < 5; i++) Application.DoEvents();
+		}
+
+		public static T Show<T>(T Form) where T : Form
+		{
+			Form.Show();
+			Pump();
+			return Form;
+		}
+
+		public static object Field(object Target, string Name)
+		{
+			for (Type t = Target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(Name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+				if (f != null) return f.GetValue(Target);
+			}
+			return null;
+		}
+
+		// Server call as the forms make it.
+		public static DataSet Call(string Code, params string[] NameValues)
+		{
+			DataTable Condition = new CreatorQueryConditionTable().Creator();
+			for (int i = 0; i < NameValues.Length; i += 2) Condition.Rows.Add(NameValues[i], NameValues[i + 1]);
+			DataSet Input = new AccessDataSet().CreatInDataSet(Code);
+			Input.Tables.Add(Condition);
+			DataSet Output;
+			StaticVariable.sZENLEREXWebService.Execute(Input, out Output);
+			return Output;
+		}
+	}
+}
