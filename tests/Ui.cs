@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using ZENLEREX.Win.Common;
 using ZENLEREX.Win.Frm;
+using ZENLEREX.Win.UserControl;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -82,6 +83,40 @@ namespace ZENLEREX.Tests
 				if ((string)b.Tag == Tag)
 					typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Bar, new object[] { new ToolBarButtonClickEventArgs(b) });
 			Pump();
+		}
+
+		public static void Set(FrmBase Form, string Name, object Value)
+		{
+			Control c = Form.FindControl(Name);
+			if (c is InputComboBox) ((InputComboBox)c).SelectedValue = Value;
+			else if (c is CheckBox) ((CheckBox)c).Checked = (bool)Value;
+			else c.Text = (string)Value;
+		}
+
+		// Type into a text input as a person does: enter it, type, leave it.
+		public static void Type(FrmBase Form, string Name, string Text)
+		{
+			TextBox Box = ((MyInputText)Form.FindControl(Name)).myTextBox1.baseTextBox1;
+			Raise(Box, "OnEnter");
+			Box.Text = Text;
+			Raise(Box, "OnLeave");
+		}
+
+		// Type into a grid cell through its editor.
+		public static void Type(GridInput Grid, int Row, string Column, string Text)
+		{
+			Grid.Row = Row;
+			Grid.Col = Grid.Cols[Column].Index;
+			Grid.StartEditing(Row, Grid.Col);
+			foreach (Control c in Grid.Controls)
+				if (c is TextBox && c.Visible) c.Text = Text;
+			Grid.FinishEditing(false);
+			Pump();
+		}
+
+		public static void Raise(Control c, string Method, object Args = null)
+		{
+			typeof(Control).GetMethod(Method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { Args ?? EventArgs.Empty });
 		}
 
 		public static void Pump()

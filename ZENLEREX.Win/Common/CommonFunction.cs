@@ -46,7 +46,7 @@ namespace ZENLEREX.Win.Common
 		{
 			int Deci;
 			if (!int.TryParse(StaticVariable.GetAccInformation(Option), out Deci)) Deci = Default;
-			return Math.Round(Value, Deci, MidpointRounding.AwayFromZero);
+			return decimal.Parse(Math.Round(Value, Deci, MidpointRounding.AwayFromZero).ToString("F" + Deci));
 		}
 
 		//以条件表执行服务器操作

@@ -212,6 +212,17 @@ namespace ZENLEREX.Win.Frm
 			return Table;
 		}
 
+		//工具栏高度随按钮行数，没有按钮时不显示
+		protected override void OnLoad(EventArgs e)
+		{
+			int Bottom = 0;
+			foreach (ToolBarButton b in toolBarBase.Buttons)
+				if (b.Visible) Bottom = Math.Max(Bottom, b.Rectangle.Bottom);
+			if (Bottom == 0) toolBarBase.Visible = false;
+			else toolBarBase.Height = Bottom + 4;
+			base.OnLoad(e);
+		}
+
 		//F1：列出工具栏按钮及其说明
 		protected override void OnKeyDown(KeyEventArgs e)
 		{

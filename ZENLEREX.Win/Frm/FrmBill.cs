@@ -87,6 +87,7 @@ namespace ZENLEREX.Win.Frm
 				_OperationState = value;
 				SetReadOnly(value == 2);
 				if (value == 0) InputControlsResume();
+				if (Text.IndexOf("---") >= 0) Text = Text.Substring(0, Text.IndexOf("---") + 3) + (value == 0 ? "新增" : value == 1 ? "修改" : "浏览");
 				if (OperationStateChange != null) OperationStateChange(this, EventArgs.Empty);
 			}
 		}

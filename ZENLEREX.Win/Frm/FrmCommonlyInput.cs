@@ -27,10 +27,10 @@ namespace ZENLEREX.Win.Frm
 			MinimizeBox = false;
 			SaveButton.Name = "SaveButton";
 			SaveButton.Text = "保存(&S)";
-			SaveButton.SetBounds(230, 14, 75, 25);
+			SaveButton.SetBounds(230, 14, 70, 25);
 			CancelOperationButton.Name = "CancelOperationButton";
 			CancelOperationButton.Text = "取消(&C)";
-			CancelOperationButton.SetBounds(312, 14, 75, 25);
+			CancelOperationButton.SetBounds(312, 14, 70, 25);
 			Controls.Add(SaveButton);
 			Controls.Add(CancelOperationButton);
 		}

@@ -92,6 +92,7 @@ namespace ZENLEREX.Win.Frm
 				gridQuery1.Cols[i].Caption = Styles.Value(Columns[i], "Caption");
 				gridQuery1.Cols[i].Visible = Styles.Value(Columns[i], "Visible") != "0";
 				if (Styles.Number(Columns[i], "Width") > 0) gridQuery1.Cols[i].Width = Styles.Number(Columns[i], "Width");
+				if (Styles.Value(Columns[i], "DataType") == "decimal") gridQuery1.Cols[i].DataType = typeof(decimal);
 			}
 			if (Table == null) return;
 			foreach (DataColumn dc in Table.Columns)

@@ -66,7 +66,7 @@ namespace ZENLEREX.Win.Frm
 				if (Value == "" || (c is InputCheckBox && Value == "0")) continue;
 				CreatorQueryConditionTable.Add(Condition, c.Name, Value);
 				string Caption = c is MyInputText ? ((MyInputText)c).LabelText : c is InputComboBox ? ((InputComboBox)c).LabelText : c.Text;
-				Title += (Title == "" ? "" : "  ") + Caption + (c is InputCheckBox ? "" : c.Text.Trim());
+				Title += (Title == "" ? "" : "  ") + Caption + (c is InputCheckBox ? "" : "：" + c.Text.Trim());
 			}
 			QueryCondition = new DataSet();
 			QueryCondition.Tables.Add(Condition);

@@ -73,8 +73,11 @@ namespace ZENLEREX.Win.Common
 		void Qc()
 		{
 			var t = Out("ReturnTable", "VoucherMainID,CompanyID,VoucherDate,VouchClassCode,VoucherCode,Doc,Digest,AccCode,AccName,MoneyDR,MoneyCR,MakerName,CheckerName,CasherName");
+			// the voucher's date stands on its first line only (the list prints one voucher per dated line)
 			foreach (var m in Matching())
-				foreach (var l in Lines(m).Where(l => Starts(l, C("AccCode")))) PutV(t, l, m);
+				foreach (var l in Lines(m).Where(l => Starts(l, C("AccCode"))))
+					if (t.Rows.Count > 0 && G(t.Rows[t.Rows.Count - 1], "VoucherMainID") == G(m, "VoucherMainID")) PutV(t, l, m)["VoucherDate"] = DBNull.Value;
+					else PutV(t, l, m);
 		}
 
 		void QueryOne(bool temp)
