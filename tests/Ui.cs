@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ZENLEREX.Win.Common;
 using ZENLEREX.Win.Frm;
@@ -20,14 +21,22 @@ namespace ZENLEREX.Tests
 		private static List<Form> Seen = new List<Form>();
 		private static Timer Timer;
 
-		public static void Start(string User = "admin", string Company = "01")
+		// The forms load modules from Application.StartupPath, the start's folder; under the test host it
+		// names the host's folder, so the process's first argument is pointed at the start (Mono's embedding API).
+		[DllImport("__Internal")]
+		private static extern int mono_runtime_set_main_args(int argc, string[] argv);
+
+		// Options: account-set options to turn on, e.g. "Cwzz_AutoFillSeep".
+		public static void Start(string User = "admin", params string[] Options)
 		{
 			string Data = Path.Combine(Path.GetTempPath(), "erp" + Guid.NewGuid().ToString("N") + ".xml");
-			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(StaticVariable).Assembly.Location), "ErpData.xml"), Data);
+			string Seed = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(StaticVariable).Assembly.Location), "ErpData.xml"));
+			foreach (string o in Options) Seed = Seed.Replace("Name=\"" + o + "\" Value=\"0\"", "Name=\"" + o + "\" Value=\"1\"");
+			File.WriteAllText(Data, Seed);
 			StaticVariable.sZENLEREXWebService = new ZENLEREXWebService(Data) { UserCode = User };
 			StaticVariable.OperationUserCode = User;
 			StaticVariable.OperationUserName = User == "admin" ? "系统管理员" : User;
-			StaticVariable.OperationCompanyID = Company;
+			StaticVariable.OperationCompanyID = "01";
 			StaticVariable.OperationCompanyName = "总公司";
 			StaticVariable.NewDateTime = "2026-12-14";
 			StaticVariable.ForeignCurrCode = "RMB";
@@ -37,6 +46,7 @@ namespace ZENLEREX.Tests
 			foreach (Form f in Application.OpenForms) Seen.Add(f);
 			if (Timer == null)
 			{
+				mono_runtime_set_main_args(1, new[] { Path.Combine(Path.GetDirectoryName(typeof(StaticVariable).Assembly.Location), "ZENLEREX.Client.exe") });
 				Timer = new Timer { Interval = 100 };
 				Timer.Tick += Tick;
 				Timer.Start();
@@ -58,9 +68,14 @@ namespace ZENLEREX.Tests
 				Seen.Add(f);
 				FieldInfo Text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 				if (Text != null) Messages.Add((string)Text.GetValue(f));
-				if (Steps.Count > 0 && Steps.Dequeue()(f)) return;
-				Messages.Add("unanswered: " + f.Text);
-				f.DialogResult = DialogResult.Cancel;
+				// answered from the form's own message loop: a timer does not tick again while its handler runs
+				Func<Form, bool> Step = Steps.Count > 0 ? Steps.Dequeue() : null;
+				f.BeginInvoke((MethodInvoker)delegate
+				{
+					if (Step != null && Step(f)) return;
+					Messages.Add("unanswered: " + f.Text);
+					f.DialogResult = DialogResult.Cancel;
+				});
 				return;
 			}
 		}

@@ -39,6 +39,7 @@ namespace ZENLEREX.Win.UserControl
 		private string _SelectColumnName = "SelectFlag";
 		private int LastRow = -1;
 		private object ValueBeforeEdit;
+		private bool SilentMove = false;
 
 		//按样式建立列
 		internal void SetColumns(DataRow[] Columns)
@@ -283,12 +284,24 @@ namespace ZENLEREX.Win.UserControl
 			if (CellChange != null) CellChange(this, new RowChangeEventArgs(e.Row, Name));
 		}
 
+		//代码设置当前行时不引发 RowChange(如校验失败后定位到该行)
+		public new int Row
+		{
+			get { return base.Row; }
+			set
+			{
+				SilentMove = true;
+				base.Row = value;
+				SilentMove = false;
+			}
+		}
+
 		protected override void OnRowColChange(EventArgs e)
 		{
 			base.OnRowColChange(e);
-			if (Row == LastRow) return;
-			LastRow = Row;
-			if (RowChange != null && Row >= 0 && Col >= 0) RowChange(this, new RowChangeEventArgs(Row, Cols[Col].Name));
+			if (base.Row == LastRow) return;
+			LastRow = base.Row;
+			if (RowChange != null && !SilentMove && base.Row >= 0 && Col >= 0) RowChange(this, new RowChangeEventArgs(base.Row, Cols[Col].Name));
 		}
 
 		//Insert 插入行，Ctrl+Delete 删除行
