@@ -405,6 +405,34 @@ namespace ZENLEREX.Tests
 		}
 
 		[Fact]
+		public void PrintAndPreviewWithTheChosenModelAndTheSummaryOption()
+		{
+			Ui.Start();
+			VoucherBill Bill = Open("2");
+			int Pages = 0;
+			Ui.Answer((Func<Form, bool>)(f => { Pages = Ui.Pages(f); f.Close(); return true; }));
+			Ui.Press(Bill, "PrivButton");
+			Assert.Equal(1, Pages);
+			Ui.Set(Bill, "PrintModel", "外币数量格式");
+			Assert.Equal(1, Ui.Printed(() => Ui.Press(Bill, "PrinButton")));
+			Ui.Answer((Func<Form, bool>)(f => { Ui.Set((FrmBase)f, "Total", true); return Ui.Click(f, "SaveButton"); }));
+			Ui.Press(Bill, "OptionButton");
+			Assert.Equal(1, Ui.Printed(() => Ui.Press(Bill, "PrinButton")));
+		}
+
+		[Fact]
+		public void MemoShowsTheSelectedLinesAssistItems()
+		{
+			Ui.Start();
+			VoucherBill Bill = Open("6");
+			GridInput g = Grid(Bill);
+			Assert.Equal("研发项目：智能终端研发", Bill.FindControl("Memo").Text);
+			Ui.Raise(g, "OnKeyDown", new KeyEventArgs(Keys.Down));
+			Ui.Raise(g, "OnKeyDown", new KeyEventArgs(Keys.Down));
+			Assert.Equal("数量：30 件 || 单价：80", Bill.FindControl("Memo").Text);
+		}
+
+		[Fact]
 		public void HelpExitAndRights()
 		{
 			Ui.Start("zhang");

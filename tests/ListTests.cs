@@ -142,6 +142,20 @@ namespace ZENLEREX.Tests
 		}
 
 		[Fact]
+		public void ContinuousPreviewAndPrintOfTheListedVouchers()
+		{
+			Ui.Start();
+			Cwzz_VoucherList List = Query("VouchClassCode", "记");
+			int Pages = 0;
+			Ui.Answer((Func<Form, bool>)(f => { Pages = Ui.Pages(f); f.Close(); return true; }));
+			Ui.Press(List, "ConPrintViewButton");
+			Assert.Equal(5, Pages);
+			Assert.Equal(5, Ui.Printed(() => Ui.Press(List, "ConPrintButton")));
+			Ui.Set(List, "Total", true);
+			Assert.Equal(5, Ui.Printed(() => Ui.Press(List, "ConPrintButton")));
+		}
+
+		[Fact]
 		public void HelpListsTheButtonsAndExitCloses()
 		{
 			Ui.Start();

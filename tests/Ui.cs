@@ -134,6 +134,22 @@ namespace ZENLEREX.Tests
 			typeof(Control).GetMethod(Method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { Args ?? EventArgs.Empty });
 		}
 
+		// Pages in a print preview window, or PNG pages the printer stand-in writes by the action.
+		public static int Pages(Control Preview)
+		{
+			int n = Preview is PictureBox ? 1 : 0;
+			foreach (Control c in Preview.Controls) n += Pages(c);
+			return n;
+		}
+
+		public static int Printed(Action Print)
+		{
+			string Folder = Path.Combine(Application.StartupPath, "print");
+			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+			Print();
+			return Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.png").Length : 0;
+		}
+
 		public static void Pump()
 		{
 			for (int i = 0; i < 5; i++) Application.DoEvents();

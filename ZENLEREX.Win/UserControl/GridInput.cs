@@ -153,6 +153,7 @@ namespace ZENLEREX.Win.UserControl
 			}
 			set
 			{
+				SilentMove = true;
 				Rows.Count = Rows.Fixed;
 				if (value != null)
 					foreach (DataRow dr in value.Rows)
@@ -169,6 +170,10 @@ namespace ZENLEREX.Win.UserControl
 				if (HasSum) Rows.Count++;
 				AddBlankRows();
 				SumOperation();
+				//数据就绪后再通知当前行
+				SilentMove = false;
+				LastRow = -1;
+				OnRowColChange(EventArgs.Empty);
 			}
 		}
 
