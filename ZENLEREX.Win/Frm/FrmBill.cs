@@ -100,7 +100,12 @@ namespace ZENLEREX.Win.Frm
 			Grid.CellChange += delegate(object s, GridInput.RowChangeEventArgs e) { if (InputGridCellEditChange != null) InputGridCellEditChange(s, e); };
 			Grid.BeforeInsertRow += delegate(object s, GridInput.RowChangeEventArgs e) { if (InputGridBeforeInsertRow != null) InputGridBeforeInsertRow(s, e); };
 			Grid.BeforeDeleteRow += delegate(object s, GridInput.RowChangeEventArgs e) { if (InputGridBeforeDeleteRow != null) InputGridBeforeDeleteRow(s, e); };
-			//窗体放大到能容纳全部输入控件
+		}
+
+		//窗体大小适合工具栏及全部输入控件
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
 			int Right = 0, Bottom = 0;
 			foreach (Control c in StyleControls)
 				if (c.Parent == InputArea)
@@ -108,7 +113,7 @@ namespace ZENLEREX.Win.Frm
 					Right = Math.Max(Right, c.Right + 8);
 					Bottom = Math.Max(Bottom, c.Bottom + 8);
 				}
-			ClientSize = new Size(Math.Max(ClientSize.Width, Right), Math.Max(ClientSize.Height, Bottom + toolBarBase.Height));
+			ClientSize = new Size(Math.Max(ClientSize.Width, Right), Bottom + (toolBarBase.Visible ? toolBarBase.Height : 0));
 		}
 
 		//以条件表执行服务器操作
