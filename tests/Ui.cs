@@ -20,6 +20,7 @@ namespace ZENLEREX.Tests
 		private static Queue<Func<Form, bool>> Steps = new Queue<Func<Form, bool>>();
 		private static List<Form> Seen = new List<Form>();
 		private static Timer Timer;
+		private static string Data;
 
 		// The forms load modules from Application.StartupPath, the start's folder; under the test host it
 		// names the host's folder, so the process's first argument is pointed at the start (Mono's embedding API).
@@ -29,7 +30,8 @@ namespace ZENLEREX.Tests
 		// Options: account-set options to turn on, e.g. "Cwzz_AutoFillSeep".
 		public static void Start(string User = "admin", params string[] Options)
 		{
-			string Data = Path.Combine(Path.GetTempPath(), "erp" + Guid.NewGuid().ToString("N") + ".xml");
+			if (Data != null) File.Delete(Data);
+			Data = Path.Combine(Path.GetTempPath(), "erp" + Guid.NewGuid().ToString("N") + ".xml");
 			string Seed = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(StaticVariable).Assembly.Location), "ErpData.xml"));
 			foreach (string o in Options) Seed = Seed.Replace("Name=\"" + o + "\" Value=\"0\"", "Name=\"" + o + "\" Value=\"1\"");
 			File.WriteAllText(Data, Seed);

@@ -161,7 +161,7 @@ namespace ZENLEREX.Win.Frm
 			return true;
 		}
 
-		//取单据主键及单据号(Increase 为 true 时占用该号)
+		//取下一个单据主键及单据号(只查看，不预留：号码在保存时确定)
 		public bool GetBillIdCode(string CompanyID, string BillIdNumberCode, string BillDate, string ClassCode, bool Increase, out string MainID, out string BillCode)
 		{
 			MainID = BillCode = "";
@@ -170,7 +170,6 @@ namespace ZENLEREX.Win.Frm
 			CreatorQueryConditionTable.Add(Condition, "BillIdNumberCode", BillIdNumberCode);
 			CreatorQueryConditionTable.Add(Condition, "BillDate", BillDate);
 			CreatorQueryConditionTable.Add(Condition, "ClassCode", ClassCode);
-			CreatorQueryConditionTable.Add(Condition, "Increase", Increase ? "1" : "0");
 			DataSet OutputDataSet;
 			if (!PublicServerOperation("Sys_GetBillIdCode", Condition, out OutputDataSet))
 			{
