@@ -17,7 +17,7 @@ namespace ZENLEREX.Win.UserControl
 		}
 
 		private Label label1 = new Label();
-		public ComboBox comboBox1 = new ComboBox();
+		private ComboBox comboBox1 = new ComboBox();
 
 		public InputComboBox()
 		{

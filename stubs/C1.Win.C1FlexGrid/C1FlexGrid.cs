@@ -42,7 +42,6 @@ namespace C1.Win.C1FlexGrid
 		public int Row { get { return row; } set { Select(value, col); } }
 		public int Col { get { return col; } set { Select(row, value); } }
 		public int RowSel { get { return row; } }
-		public bool Editing { get { return editing; } }
 
 		public bool AllowEditing
 		{

@@ -108,8 +108,6 @@ namespace C1.Win.C1FlexGrid
 			set { this[g.Cols.IndexOf(col)] = value; }
 		}
 
-		public int Index { get { return g.Rows.list.IndexOf(this); } }
-
 		internal void Trim(int count)
 		{
 			if (values.Count > count) values.RemoveRange(count, values.Count - count);
