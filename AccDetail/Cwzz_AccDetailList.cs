@@ -1,6 +1,4 @@
-using System;
 using System.Data;
-using System.Drawing;
 using ZENLEREX.Win.Common;
 using ZENLEREX.Win.Frm;
 

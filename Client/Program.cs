@@ -19,10 +19,11 @@ namespace ZENLEREX.Client
 		{
 			ZENLEREXWebService Service = new ZENLEREXWebService(Path.Combine(Application.StartupPath, ConfigurationManager.AppSettings["DataFile"]));
 			Service.UserCode = ConfigurationManager.AppSettings["UserCode"];
+			Service.CompanyID = ConfigurationManager.AppSettings["CompanyID"];
 			StaticVariable.sZENLEREXWebService = Service;
 			StaticVariable.OperationUserCode = Service.UserCode;
 			StaticVariable.OperationUserName = ReferenceName("User", Service.UserCode);
-			StaticVariable.OperationCompanyID = ConfigurationManager.AppSettings["CompanyID"];
+			StaticVariable.OperationCompanyID = Service.CompanyID;
 			StaticVariable.OperationCompanyName = ReferenceName("Company", StaticVariable.OperationCompanyID);
 			StaticVariable.NewDateTime = DateTime.Today.ToString("yyyy-MM-dd");
 			StaticVariable.RefreshAccInformation();

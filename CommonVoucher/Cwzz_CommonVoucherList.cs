@@ -1,5 +1,5 @@
-using System;
-using System.Drawing;
+using System.Data;
+using ZENLEREX.Win.Common;
 using ZENLEREX.Win.Frm;
 
 namespace ZENLEREX.Client.Cwzz
@@ -41,8 +41,13 @@ namespace ZENLEREX.Client.Cwzz
 			get { return _CommonVoucherMainID; }
 		}
 
+		//列出操作员所在公司的常用凭证
 		private void Cwzz_CommonVoucherList_Load(object sender, System.EventArgs e)
 		{
+			DataTable Condition = new CreatorQueryConditionTable().Creator();
+			Condition.Rows.Add("CompanyID", StaticVariable.OperationCompanyID);
+			QueryCondition = new DataSet();
+			QueryCondition.Tables.Add(Condition);
 			QueryOperation();
 		}
 

@@ -345,8 +345,8 @@ namespace ZENLEREX.Client.Cwzz
 					AbandonAllOperation();
 					break;
 				case "SysHelpButton":  //系统帮助
-					// Help sends an F1 keystroke rather than opening help directly.
-					System.Windows.Forms.SendKeys.Send("{F1}");break;
+					// Help raises F1 on the form, whose F1 handler opens the help.
+					this.OnKeyDown(new KeyEventArgs(Keys.F1));break;
 				case "ExitButton":     //退出
 					this.Close();
 					break;
@@ -584,12 +584,12 @@ namespace ZENLEREX.Client.Cwzz
 		{
 			if(gridQuery1.Rows.Count < 1) return "";
 			string strCondition = "";			
-			// Builds a comma-joined list of IDs and skips an ID once it is already in the string,
-			// e.g. rows 101, 101, 205 give "101,205".
+			// Builds a comma-joined list of IDs and skips an ID once it is already in the list as a
+			// whole ID, e.g. rows 101, 101, 205, 1 give "101,205,1".
 			for(int i=gridQuery1.Rows.Fixed;i<gridQuery1.Rows.Count;i++)
 			{
 				string VoucherMainID = gridQuery1.Rows[i]["VoucherMainID"].ToString().Trim();
-				if(strCondition.IndexOf(VoucherMainID) < 0)
+				if((","+strCondition+",").IndexOf(","+VoucherMainID+",") < 0)
 					if(strCondition == "")
 						strCondition = VoucherMainID;
 					else

@@ -712,7 +712,7 @@ namespace ZENLEREX.Client.Cwzz
                             // the side opposite BalanceOri. Example: FMoney 100, AccRate 6.5 and
                             // an existing debit give a debit of 650.
                             if (InputGrid[CurrentRow, "FMoney"] != null && InputGrid[CurrentRow, "FMoney"].ToString().Trim() != "" && decimal.Parse(InputGrid[CurrentRow, "FMoney"].ToString().Trim()) != 0 &&
-                                InputGrid[CurrentRow, "FMoney"].ToString().Trim() != "" && decimal.Parse(InputGrid[CurrentRow, "FMoney"].ToString().Trim()) != 0)
+                                InputGrid[CurrentRow, "AccRate"] != null && InputGrid[CurrentRow, "AccRate"].ToString().Trim() != "" && decimal.Parse(InputGrid[CurrentRow, "AccRate"].ToString().Trim()) != 0)
                             {
                                 decimal FMoney = decimal.Parse(InputGrid[CurrentRow, "FMoney"].ToString().Trim());
                                 decimal AccRate = decimal.Parse(InputGrid[CurrentRow, "AccRate"].ToString().Trim());
@@ -1517,11 +1517,11 @@ namespace ZENLEREX.Client.Cwzz
 				}
 			}
 
-			// A "零" found right after the first "元" is removed, so the yuan part runs straight
-			// into the jiao and fen part.
+			// When a "角" follows, the "零" after the first "元" is removed, so the yuan part runs
+			// straight into the jiao part; before a lone "分" the "零" stays.
 			int codeO=Back.IndexOf("元",0)+1;
 			int codeR=Back.IndexOf("角",0)+1;
-			if(codeO!=-1&codeR!=-1)
+			if(codeO!=0&codeR!=0)
 			{
 				int codeC=Back.IndexOf("零",codeO);
 				if(codeC!=-1)
@@ -1983,6 +1983,7 @@ namespace ZENLEREX.Client.Cwzz
 					this.ErrorButton.Enabled=true;
 					this.PrinButton.Enabled=true;
 					this.PrivButton.Enabled=true;
+					this.BillButton.Enabled=true;
 					this.DetailButton.Enabled=true;
 					this.CommonVoucherButton.Enabled=true;
 					this.BalanceButton.Enabled=true;
@@ -2717,7 +2718,7 @@ namespace ZENLEREX.Client.Cwzz
                     this.DownRowButtonOperation();
                     break;
                 case "SysHelpButton":			//系统帮助
-                    SendKeys.Send("{F1}");
+                    this.OnKeyDown(new KeyEventArgs(Keys.F1));
                     break;
                 case "ExitButton":				//退出
                     this.Close();
@@ -2962,7 +2963,12 @@ namespace ZENLEREX.Client.Cwzz
 					break;
 				case Keys.F4://审核
 					if(this.CheckButton.Enabled)
+					{
+						if(!SecurityOperation(sender,this.CheckButton.Tag.ToString()))
+							return;
+						GetAcc();
 						this.CheckButtonOperation();
+					}
 					break;
 
 				case Keys.Enter ://回车复制摘要

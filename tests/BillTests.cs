@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using ZENLEREX.Client.Cwzz;
@@ -42,25 +43,49 @@ namespace ZENLEREX.Tests
 			if (CR != null) Ui.Type(Grid(Bill), Row, "MoneyCR", CR);
 		}
 
+		// voucher 2 (open in Bill): its second credit line 2221 takes the account 6001 of the first
+		internal static void ShareAccount(VoucherBill Bill)
+		{
+			Ui.Press(Bill, "UpdateButton");
+			Ui.Type(Grid(Bill), 3, "AccCode", "6001");
+			Ui.Press(Bill, "SaveButton");
+		}
+
+		// voucher 2 after ShareAccount: the two credit lines made into one
+		internal static void Combine(VoucherBill Bill)
+		{
+			Ui.Press(Bill, "UpdateButton");
+			Grid(Bill).Row = 3;
+			Ui.Answer("Yes");
+			Ui.Raise(Grid(Bill), "OnKeyDown", new KeyEventArgs(Keys.Delete | Keys.Control));
+			Ui.Type(Grid(Bill), 2, "MoneyCR", "11300");
+			Ui.Press(Bill, "SaveButton");
+		}
+
 		[Fact]
 		public void EnterAndSaveANewVoucher()
 		{
 			Ui.Start();
 			VoucherBill Bill = New();
-			Ui.Type(Bill, "VouchClassCode", "");
 			Ui.Type(Bill, "VouchClassCode", "收");
 			Assert.Equal("收款凭证", Bill.FindControl("VouchClassName").Text);
 			Ui.Type(Bill, "Doc", "2");
+			Ui.Type(Bill, "VoucherDate", "2027-01-04");
 			Line(Bill, 1, "6602", "300", null, "OK");
-			Line(Bill, 1, "6401", "300", null);
-			Assert.Equal("主营业务成本", Grid(Bill)[1, "AccName"]);
-			Line(Bill, 2, "6001", null, "300");
+			Line(Bill, 1, "1405", "710", null, (Func<Form, bool>)(f => { Ui.Type((FrmBase)f, "Quantity", "10"); return Ui.Click(f, "SaveButton"); }));
+			Assert.Equal("库存商品", Grid(Bill)[1, "AccName"]);
+			Line(Bill, 2, "100202", null, null, (Func<Form, bool>)(f => { Ui.Type((FrmBase)f, "FMoney", "100"); return Ui.Click(f, "SaveButton"); }));
+			Ui.Type(Grid(Bill), 2, "MoneyCR", "710");
 			Ui.Press(Bill, "SaveButton");
 			Assert.Equal(2, Bill.OperationState);
 			Assert.Equal("9", Bill.FindControl("VoucherMainID").Text);
 			Assert.Equal("0001", Bill.FindControl("VoucherCode").Text);
-			Assert.Equal("叁佰元整", Grid(Bill).GetSumColmnValue("AccName"));
+			Assert.Equal("柒佰壹拾元整", Grid(Bill).GetSumColmnValue("AccName"));
 			Assert.Equal("科目编码[6602]不存在！", Ui.Messages[0]);
+			// with the quantity and foreign amount columns shown, the sum row stays above the scroll bar
+			HScrollBar Bar = Grid(Bill).Controls.OfType<HScrollBar>().First();
+			Assert.True(Bar.Visible);
+			Assert.True(Grid(Bill).Rows.Count * Grid(Bill).Rows.DefaultSize <= Bar.Top);
 		}
 
 		private static string Last
@@ -82,9 +107,10 @@ namespace ZENLEREX.Tests
 			Ui.Answer("OK");
 			Ui.Press(Bill, "SaveButton");
 			Assert.Equal("凭证借贷不平衡！", Last);
+			// company 01's cash is 11300 (company 02 holds another 3000)
 			Line(Bill, 2, "1001", null, "300", "SaveButton");
-			Ui.Type(Grid(Bill), 2, "MoneyCR", "99999");
-			Ui.Type(Grid(Bill), 1, "MoneyDR", "99999");
+			Ui.Type(Grid(Bill), 2, "MoneyCR", "12000");
+			Ui.Type(Grid(Bill), 1, "MoneyDR", "12000");
 			Ui.Answer("No");
 			Ui.Press(Bill, "SaveButton");
 			Assert.Equal("第(2)行,科目[1001 库存现金]余额将出现赤字，是否继续？", Last);
@@ -128,6 +154,13 @@ namespace ZENLEREX.Tests
 			Ui.Press(Bill, "SaveButton");
 			Assert.Equal(2, Bill.OperationState);
 			Assert.Equal("001", Grid(Bill)[2, "SupplierCode"]);
+			// a project chosen on the line stays when its assist dialog is reopened and cancelled
+			Bill = New();
+			Line(Bill, 1, "5001", "100", null, (Func<Form, bool>)(f => { Ui.Type((FrmBase)f, "ProjectCode", "02"); return Ui.Click(f, "SaveButton"); }));
+			Grid(Bill).Row = 1;
+			Ui.Answer("CancelOperationButton");
+			Ui.Raise(((MyInputText)Bill.FindControl("Memo")).myTextBox1.baseTextBox1, "OnDoubleClick");
+			Assert.Equal("02", Grid(Bill)[1, "ProjectCode"]);
 		}
 
 		[Fact]
@@ -139,6 +172,7 @@ namespace ZENLEREX.Tests
 			Line(Bill, 1, "6401", null, "100");
 			Ui.Type(g, 1, "MoneyDR", "50");
 			Assert.Null(g[1, "MoneyCR"]);
+			Assert.Null(g.GetSumColmnValue("MoneyCR"));
 			// Enter on the credit column copies the digest to the next line, F9 copies it down
 			g.Col = g.Cols["MoneyCR"].Index;
 			Ui.Raise(g, "OnKeyDown", new KeyEventArgs(Keys.Enter));
@@ -174,6 +208,25 @@ namespace ZENLEREX.Tests
 			Ui.Type(g, 1, "MoneyDR", "720");
 			Assert.Equal("7.20000000", g[1, "AccRate"]);
 			Assert.Contains("币别：美元", Bill.FindControl("Memo").Text);
+			// clearing the rate in the assist dialog leaves the amount as it is
+			Ui.Answer((Func<Form, bool>)(f => { Ui.Type((FrmBase)f, "AccRate", ""); return Ui.Click(f, "SaveButton"); }));
+			Ui.Raise(((MyInputText)Bill.FindControl("Memo")).myTextBox1.baseTextBox1, "OnDoubleClick");
+			Assert.Null(g[1, "AccRate"]);
+			Assert.Equal("720", g[1, "MoneyDR"].ToString());
+		}
+
+		[Fact]
+		public void OptionsTurnOffTheDeletePrompt()
+		{
+			Ui.Start();
+			VoucherBill Bill = New();
+			Line(Bill, 1, "6401", "100", null);
+			Ui.Answer((Func<Form, bool>)(f => { Ui.Set((FrmBase)f, "Delete", false); return Ui.Click(f, "SaveButton"); }));
+			Ui.Press(Bill, "OptionButton");
+			Grid(Bill).Row = 1;
+			Ui.Raise(Grid(Bill), "OnKeyDown", new KeyEventArgs(Keys.Delete | Keys.Control));
+			Assert.Equal(0, Grid(Bill).AvailabilityDataRows);
+			Assert.Empty(Ui.Messages);
 		}
 
 		[Fact]
@@ -327,6 +380,8 @@ namespace ZENLEREX.Tests
 		{
 			Ui.Start();
 			VoucherBill Bill = Open("5");
+			Ui.Press(Bill, "AddButton");
+			Ui.Press(Bill, "QuitButton");
 			Ui.Answer((Func<Form, bool>)(f =>
 			{
 				ListView List = (ListView)f.Controls.Find("VoucherBill", true)[0];
@@ -348,27 +403,33 @@ namespace ZENLEREX.Tests
 		public void CommonVoucherIsLoadedInAddStateAndSavedInBrowseState()
 		{
 			Ui.Start();
-			VoucherBill Bill = New();
-			Ui.Answer((Func<Form, bool>)(f =>
-			{
-				C1.Win.C1FlexGrid.C1FlexGrid List = (C1.Win.C1FlexGrid.C1FlexGrid)Ui.Field(f, "gridQuery1");
-				List.Row = 1;
-				Ui.Raise(List, "OnDoubleClick");
-				return true;
-			}));
-			Ui.Press(Bill, "CommonVoucherButton");
-			Assert.Equal(2, Grid(Bill).AvailabilityDataRows);
-			Assert.Equal("1001", Grid(Bill)[1, "AccCode"]);
-			Bill = Open("6");
+			// company 02's voucher 8 saved as a common voucher
+			VoucherBill Bill = Open("8");
 			Ui.Answer((Func<Form, bool>)(f =>
 			{
 				Ui.Type((FrmBase)f, "CommonVoucherCode", "02");
-				Ui.Type((FrmBase)f, "CommonVoucherName", "领用");
+				Ui.Type((FrmBase)f, "CommonVoucherName", "分公司提现");
 				return Ui.Click(f, "SaveButton");
 			}), "OK");
 			Ui.Press(Bill, "CommonVoucherButton");
 			Assert.Equal("保存完毕！", Last);
 			Assert.Equal(2, Ui.Call("Cwzz_CommonVoucher_Query").Tables["ReturnTable"].Rows.Count);
+			// company 01 chooses among its own only
+			Bill = New();
+			int Listed = 0;
+			Ui.Answer((Func<Form, bool>)(f =>
+			{
+				C1.Win.C1FlexGrid.C1FlexGrid List = (C1.Win.C1FlexGrid.C1FlexGrid)Ui.Field(f, "gridQuery1");
+				Listed = List.Rows.Count - List.Rows.Fixed;
+				List.Row = 1;
+				Ui.Raise(List, "OnDoubleClick");
+				return true;
+			}));
+			Ui.Press(Bill, "CommonVoucherButton");
+			Assert.Equal(1, Listed);
+			Assert.Equal(2, Grid(Bill).AvailabilityDataRows);
+			Assert.Equal("1001", Grid(Bill)[1, "AccCode"]);
+			Assert.Equal("壹仟元整", Grid(Bill).GetSumColmnValue("AccName"));
 		}
 
 		[Fact]
@@ -413,11 +474,18 @@ namespace ZENLEREX.Tests
 			Ui.Answer((Func<Form, bool>)(f => { Pages = Ui.Pages(f); f.Close(); return true; }));
 			Ui.Press(Bill, "PrivButton");
 			Assert.Equal(1, Pages);
+			// the foreign-currency model prints other columns than the amount model
+			string Amount = Ui.Printed(() => Ui.Press(Bill, "PrinButton"))[0];
 			Ui.Set(Bill, "PrintModel", "外币数量格式");
-			Assert.Equal(1, Ui.Printed(() => Ui.Press(Bill, "PrinButton")));
+			Assert.NotEqual(Amount, Ui.Printed(() => Ui.Press(Bill, "PrinButton"))[0]);
+			// with Total on, two lines of one account print as the one line they add up to
+			Ui.Set(Bill, "PrintModel", "金额格式");
 			Ui.Answer((Func<Form, bool>)(f => { Ui.Set((FrmBase)f, "Total", true); return Ui.Click(f, "SaveButton"); }));
 			Ui.Press(Bill, "OptionButton");
-			Assert.Equal(1, Ui.Printed(() => Ui.Press(Bill, "PrinButton")));
+			ShareAccount(Bill);
+			string Total = Ui.Printed(() => Ui.Press(Bill, "PrinButton"))[0];
+			Combine(Bill);
+			Assert.Equal(Ui.Printed(() => Ui.Press(Bill, "PrinButton"))[0], Total);
 		}
 
 		[Fact]
@@ -440,9 +508,13 @@ namespace ZENLEREX.Tests
 			Ui.Answer("OK");
 			Ui.Press(Bill, "CheckButton");
 			Assert.Contains("没有", Last);
+			Ui.Answer("OK");
+			Ui.Raise(Bill, "OnKeyDown", new KeyEventArgs(Keys.F4));
+			Assert.Contains("没有", Last);
+			Assert.Equal(DBNull.Value, Ui.Call("Cwzz_Voucher_QueryOne", "VoucherMainID", "2").Tables["BillMainDataTable"].Rows[0]["Checker"]);
 			int Items = 0;
 			Ui.Answer((Func<Form, bool>)(f => { Items = ((ListView)f.Controls[0]).Items.Count; f.Close(); return true; }));
-			Ui.Raise(Bill, "OnKeyDown", new KeyEventArgs(Keys.F1));
+			Ui.Press(Bill, "SysHelpButton");
 			Assert.Equal(23, Items);
 			Ui.Raise(Bill, "OnKeyDown", new KeyEventArgs(Keys.F10));
 			Assert.True(Bill.IsDisposed);

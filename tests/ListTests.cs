@@ -38,6 +38,10 @@ namespace ZENLEREX.Tests
 			Ui.Answer((Func<Form, bool>)(f => { f.Close(); return true; }));
 			Ui.Press(List, "QueryButton");
 			Assert.Equal(5, Vouchers(List));
+			// a parent account lists the vouchers with lines of its sub-accounts
+			Ui.Answer((Func<Form, bool>)(f => { Ui.Type((FrmBase)f, "AccCode", "1002"); return Ui.Click(f, "OkButton"); }));
+			Ui.Press(List, "QueryButton");
+			Assert.Equal(3, Vouchers(List));
 		}
 
 		[Fact]
@@ -95,17 +99,21 @@ namespace ZENLEREX.Tests
 		public void CopyTakesTheLinesIntoANewVoucherOfThisCompanyOnly()
 		{
 			Ui.Start();
-			Cwzz_VoucherList List = Query("VouchClassCode", "转");
+			// zhang's 记-0002, copied and saved by admin
+			Cwzz_VoucherList List = Query("VouchClassCode", "记", "VoucherCodeBegin", "2", "VoucherCodeEnd", "2");
 			string Copied = null;
 			Ui.Answer((Func<Form, bool>)(f =>
 			{
 				VoucherBill Bill = (VoucherBill)f;
-				Copied = Bill.OperationState + "|" + Bill.FindControl("VoucherMainID").Text + "|" + ((ZENLEREX.Win.UserControl.GridInput)Bill.FindControl("Grid")).AvailabilityDataRows;
+				Copied = Bill.OperationState + "|" + Bill.FindControl("VoucherMainID").Text + "|" + ((ZENLEREX.Win.UserControl.GridInput)Bill.FindControl("Grid")).AvailabilityDataRows
+					+ "|" + Bill.FindControl("VouchClassName").Text;
+				Ui.Press(Bill, "SaveButton");
 				f.Close();
 				return true;
 			}));
 			Ui.Press(List, "CopyButton");
-			Assert.Equal("0||3", Copied);
+			Assert.Equal("0||3|记账凭证", Copied);
+			Assert.Equal("admin", Ui.Call("Cwzz_Voucher_QueryOne", "VoucherMainID", "9").Tables["BillMainDataTable"].Rows[0]["Maker"]);
 			List = Query("CompanyID", "02");
 			Ui.Answer("OK");
 			Ui.Press(List, "CopyButton");
@@ -135,8 +143,9 @@ namespace ZENLEREX.Tests
 			Ui.Start("li");
 			Cwzz_VoucherList List = Query("VouchClassCode", "记");
 			Ui.Press(List, "CheckAllButton");
-			// the error-marked voucher stays unchecked
-			Assert.Equal(4, Vouchers(List, "CheckerName = '李审核'"));
+			Assert.Equal(1, Vouchers(List, "VoucherMainID = '2' AND CheckerName = '李审核'"));
+			// vouchers outside the query stay as they are
+			Assert.Equal(DBNull.Value, Ui.Call("Cwzz_Voucher_QueryOne", "VoucherMainID", "6").Tables["BillMainDataTable"].Rows[0]["Checker"]);
 			Ui.Press(List, "AbandonAllButton");
 			Assert.Equal(0, Vouchers(List, "CheckerName = '李审核'"));
 		}
@@ -145,14 +154,32 @@ namespace ZENLEREX.Tests
 		public void ContinuousPreviewAndPrintOfTheListedVouchers()
 		{
 			Ui.Start();
+			// vouchers 9 and 10 are listed before voucher 1
+			for (int i = 0; i < 2; i++)
+			{
+				VoucherBill Bill = BillTests.New();
+				Ui.Type(Bill, "VoucherDate", "2026-01-01");
+				Ui.Type(Bill, "VouchClassCode", "记");
+				BillTests.Line(Bill, 1, "6401", "300", null);
+				BillTests.Line(Bill, 2, "6001", null, "300");
+				Ui.Press(Bill, "SaveButton");
+			}
 			Cwzz_VoucherList List = Query("VouchClassCode", "记");
 			int Pages = 0;
 			Ui.Answer((Func<Form, bool>)(f => { Pages = Ui.Pages(f); f.Close(); return true; }));
 			Ui.Press(List, "ConPrintViewButton");
-			Assert.Equal(5, Pages);
-			Assert.Equal(5, Ui.Printed(() => Ui.Press(List, "ConPrintButton")));
+			Assert.Equal(7, Pages);
+			Assert.Equal(7, Ui.Printed(() => Ui.Press(List, "ConPrintButton")).Count);
+			// with Total on, voucher 2's two credit lines of one account print as one line
+			VoucherBill Voucher2 = BillTests.Open("2");
+			BillTests.ShareAccount(Voucher2);
+			List = Query("VouchClassCode", "记", "VoucherCodeBegin", "2", "VoucherCodeEnd", "2");
 			Ui.Set(List, "Total", true);
-			Assert.Equal(5, Ui.Printed(() => Ui.Press(List, "ConPrintButton")));
+			string Total = Ui.Printed(() => Ui.Press(List, "ConPrintButton"))[0];
+			BillTests.Combine(Voucher2);
+			Ui.Set(List, "Total", false);
+			string Combined = Ui.Printed(() => Ui.Press(List, "ConPrintButton"))[0];
+			Assert.Equal(Combined, Total);
 		}
 
 		[Fact]
@@ -162,7 +189,7 @@ namespace ZENLEREX.Tests
 			Cwzz_VoucherList List = Ui.Show(new Cwzz_VoucherList());
 			int Items = 0;
 			Ui.Answer((Func<Form, bool>)(f => { Items = ((ListView)f.Controls[0]).Items.Count; f.Close(); return true; }));
-			Ui.Raise(List, "OnKeyDown", new KeyEventArgs(Keys.F1));
+			Ui.Press(List, "SysHelpButton");
 			Assert.Equal(12, Items);
 			Ui.Press(List, "ExitButton");
 			Assert.True(List.IsDisposed);

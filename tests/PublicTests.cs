@@ -27,6 +27,7 @@ namespace ZENLEREX.Tests
 			Assert.Equal("9", Ui.Call("Cwzz_Voucher_QueryExecuteResult", "OperationNo", "1").Tables["ReturnTable"].Rows[0]["VouchId"].ToString());
 			Ui.Press(Bill, "HeadRowButton");
 			Assert.True(Bill.FindControl("Created").Visible);
+			Assert.Equal("0001", Bill.FindControl("VoucherCode").Text);
 			Ui.Answer("OK");
 			Ui.Press(Bill, "SaveButton");
 			Assert.Equal("不能重复生成凭证！", Ui.Messages[Ui.Messages.Count - 1]);
@@ -59,6 +60,8 @@ namespace ZENLEREX.Tests
 		[InlineData("7100", "柒仟壹佰元整")]
 		[InlineData("1001", "壹仟零壹元整")]
 		[InlineData("0.5", "伍角整")]
+		[InlineData("10.05", "壹拾元零伍分")]
+		[InlineData("100.50", "壹佰元伍角整")]
 		[InlineData("123456789.12", "壹亿贰仟叁佰肆拾伍万陆仟柒佰捌拾玖元壹角贰分")]
 		[InlineData("0", "")]
 		public void AmountInWords(string Amount, string Words)

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
 using System.Windows.Forms;
 using ZENLEREX.Win.Common;
 using ZENLEREX.Win.Frm;
@@ -35,7 +37,7 @@ namespace ZENLEREX.Tests
 			string Seed = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(StaticVariable).Assembly.Location), "ErpData.xml"));
 			foreach (string o in Options) Seed = Seed.Replace("Name=\"" + o + "\" Value=\"0\"", "Name=\"" + o + "\" Value=\"1\"");
 			File.WriteAllText(Data, Seed);
-			StaticVariable.sZENLEREXWebService = new ZENLEREXWebService(Data) { UserCode = User };
+			StaticVariable.sZENLEREXWebService = new ZENLEREXWebService(Data) { UserCode = User, CompanyID = "01" };
 			StaticVariable.OperationUserCode = User;
 			StaticVariable.OperationUserName = User == "admin" ? "系统管理员" : User;
 			StaticVariable.OperationCompanyID = "01";
@@ -45,10 +47,13 @@ namespace ZENLEREX.Tests
 			StaticVariable.RefreshAccInformation();
 			Messages.Clear();
 			Steps.Clear();
-			foreach (Form f in Application.OpenForms) Seen.Add(f);
+			// forms an earlier test left open are closed, so a test sees only the forms it opens
+			foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose();
 			if (Timer == null)
 			{
 				mono_runtime_set_main_args(1, new[] { Path.Combine(Path.GetDirectoryName(typeof(StaticVariable).Assembly.Location), "ZENLEREX.Client.exe") });
+				// the last test's copy of the seed goes when the tests end
+				AppDomain.CurrentDomain.DomainUnload += delegate { File.Delete(Data); };
 				Timer = new Timer { Interval = 100 };
 				Timer.Tick += Tick;
 				Timer.Start();
@@ -92,12 +97,12 @@ namespace ZENLEREX.Tests
 			return false;
 		}
 
-		// Press a toolbar button by its Tag, as a click would.
+		// Press a toolbar button by its Tag, as a click would (a disabled button does nothing).
 		public static void Press(FrmBase Form, string Tag)
 		{
 			ToolBar Bar = (ToolBar)typeof(FrmBase).GetField("toolBarBase", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
 			foreach (ToolBarButton b in Bar.Buttons)
-				if ((string)b.Tag == Tag)
+				if ((string)b.Tag == Tag && b.Enabled)
 					typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Bar, new object[] { new ToolBarButtonClickEventArgs(b) });
 			Pump();
 		}
@@ -144,12 +149,14 @@ namespace ZENLEREX.Tests
 			return n;
 		}
 
-		public static int Printed(Action Print)
+		// the printed pages in print order, each as a hash of its PNG
+		public static List<string> Printed(Action Print)
 		{
 			string Folder = Path.Combine(Application.StartupPath, "print");
 			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
 			Print();
-			return Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.png").Length : 0;
+			if (!Directory.Exists(Folder)) return new List<string>();
+			return Directory.GetFiles(Folder, "*.png").OrderBy(f => f).Select(f => Convert.ToBase64String(MD5.Create().ComputeHash(File.ReadAllBytes(f)))).ToList();
 		}
 
 		public static void Pump()

@@ -148,7 +148,6 @@ namespace ZENLEREX.Win.Frm
 				case "@User": return StaticVariable.OperationUserCode;
 				case "@UserName": return StaticVariable.OperationUserName;
 				case "@Company": return StaticVariable.OperationCompanyID;
-				case "@CompanyName": return StaticVariable.OperationCompanyName;
 				case "@Date": return StaticVariable.NewDateTime;
 				default: return Styles.Value(Style, "Default");
 			}

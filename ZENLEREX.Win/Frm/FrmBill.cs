@@ -182,7 +182,7 @@ namespace ZENLEREX.Win.Frm
 		}
 
 		//显示单据数据：表头取 BillMainDataTable 第一行，分录取 BillSubDataTable(Append 为 false 时替换)
-		//复制时主键、单据号及只读项目(审核、出纳、修改人、标错等)取默认值
+		//复制时主键、单据号及只读项目(审核、出纳、修改人、标错等)取默认值；保留的输入所关联的名称照旧
 		public void BillBrowseData(DataSet BillData, bool Append)
 		{
 			DataTable Main = BillData.Tables["BillMainDataTable"];
@@ -195,7 +195,7 @@ namespace ZENLEREX.Win.Frm
 					if (c == null) continue;
 					DataRow Style = (DataRow)c.Tag;
 					if (_Copy && (c.Name == _BillIDObjectCode || c.Name == _BillCodeObjectCode || c.Name == _GetKyYearPeriodDateObjectCode
-						|| c is Label || Styles.Value(Style, "ReadOnly") == "1"))
+						|| c is Label || Styles.Value(Style, "ReadOnly") == "1" && !StyleControls.Exists(o => Styles.Value((DataRow)o.Tag, "Relation") == c.Name)))
 						Main.Rows[0][dc] = DefaultValue(Style) == "" ? (object)DBNull.Value : DefaultValue(Style);
 					SetValue(c, Main.Rows[0][dc]);
 				}

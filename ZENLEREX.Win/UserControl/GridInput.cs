@@ -170,6 +170,10 @@ namespace ZENLEREX.Win.UserControl
 				if (HasSum) Rows.Count++;
 				AddBlankRows();
 				SumOperation();
+				//单据提供大写金额(ChangeMoneyToChinese)时，合计行的科目名称显示借方合计的大写
+				Form Bill = FindForm();
+				System.Reflection.MethodInfo Words = Bill == null ? null : Bill.GetType().GetMethod("ChangeMoneyToChinese", new Type[] { typeof(decimal) });
+				if (Words != null && GetSumColmnValue("MoneyDR") != null) SetSumColmnValue("AccName", Words.Invoke(Bill, new object[] { GetSumColmnValue("MoneyDR") }));
 				//数据就绪后再通知当前行
 				SilentMove = false;
 				LastRow = -1;
@@ -256,7 +260,7 @@ namespace ZENLEREX.Win.UserControl
 			base.OnBeforeEdit(e);
 		}
 
-		//编辑后：类型校验，参照填充，合计，保留空行，通知单据
+		//编辑后：类型校验，参照填充，保留空行，通知单据，合计
 		protected override void OnAfterEdit(RowColEventArgs e)
 		{
 			base.OnAfterEdit(e);
@@ -284,9 +288,10 @@ namespace ZENLEREX.Win.UserControl
 					if (dc.ColumnName != "Code" && dc.ColumnName != "Name" && Cols[dc.ColumnName] != null)
 						this[e.Row, dc.ColumnName] = Found.Rows[0][dc];
 			}
-			SumOperation();
 			AddBlankRows();
 			if (CellChange != null) CellChange(this, new RowChangeEventArgs(e.Row, Name));
+			//单据的处理(如清除另一方金额)之后再合计
+			SumOperation();
 		}
 
 		//代码设置当前行时不引发 RowChange(如校验失败后定位到该行)

@@ -49,11 +49,10 @@ namespace C1.Win.C1FlexGrid
 			set { allowEditing = value; if (!value) FinishEditing(false); }
 		}
 
-		public event RowColEventHandler BeforeEdit, AfterEdit;
-		public event EventHandler RowColChange;
+		public event RowColEventHandler BeforeEdit;
 		protected virtual void OnBeforeEdit(RowColEventArgs e) { BeforeEdit?.Invoke(this, e); }
-		protected virtual void OnAfterEdit(RowColEventArgs e) { AfterEdit?.Invoke(this, e); }
-		protected virtual void OnRowColChange(EventArgs e) { RowColChange?.Invoke(this, e); }
+		protected virtual void OnAfterEdit(RowColEventArgs e) { }
+		protected virtual void OnRowColChange(EventArgs e) { }
 
 		public void BeginInit() { }
 		public void EndInit() { Changed(); }
@@ -334,6 +333,8 @@ namespace C1.Win.C1FlexGrid
 		{
 			Graphics g = e.Graphics;
 			g.Clear(BackColor);
+			// rows stay above the horizontal bar and left of the vertical one
+			g.SetClip(new Rectangle(0, 0, ClientSize.Width - (vsb.Visible ? vsb.Width : 0), ClientSize.Height - (hsb.Visible ? hsb.Height : 0)));
 			int rh = Rows.DefaultSize;
 			bool focus = ContainsFocus;
 			using (var sf = new StringFormat(StringFormatFlags.NoWrap) { LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisCharacter })

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace C1.Win.C1FlexGrid
 {
-	public enum TreeStyleFlags { None = 0, Simple = 1, Complete = 3 }
+	public enum TreeStyleFlags { None = 0 }
 
 	public class GridTree
 	{

@@ -29,8 +29,9 @@ namespace ZENLEREX.Win.Common
 				if (f(k[0] + "Flag")) add($"{k[0]}Code,{k[1]},,0,{k[0]}Name,1;{k[0]}Name,,,1,,0");
 			if (f("ProjectFlag"))
 			{
-				var p = R("Project").FirstOrDefault();
-				add($"ProjectCode,项目,{G(p, "Code")},3,ProjectName,0;ProjectName,,{G(p, "Name")},4,,0");
+				// an account that names its project gives it as a server value (flag 3); otherwise the project is an ordinary input
+				var p = Find("Project", "Code", G(a, "ProjectCode"));
+				add(p != null ? $"ProjectCode,项目,{G(p, "Code")},3,ProjectName,0;ProjectName,,{G(p, "Name")},4,,0" : $"ProjectCode,项目,,0,ProjectName,{Opt("Cwzz_ProjectNotNull")};ProjectName,,,1,,0");
 			}
 			var ic = G(a, "ItemClassCode");
 			if (ic != "") add($"ItemClassCode,,{ic},2,,0;ItemClassName,,{Nm("ItemClass", ic)},4,,0;ItemCode,{Nm("ItemClass", ic)},,0,ItemName,1;ItemName,,,1,,0");
@@ -49,11 +50,11 @@ namespace ZENLEREX.Win.Common
 
 		void BalanceWarning()
 		{
-			var code = C("AccCode");
+			string code = C("AccCode"), comp = Or(C("CompanyID"), CompanyID ?? "");
 			var a = Acc(code);
 			if (G(a, "BalanceCheck") != "1") return;
 			Func<DataRow, bool> ok = r => Starts(r, code);
-			var net = Begin(C("CompanyID"), ok) + Posted(C("CompanyID")).Where(x => ok(x.l)).Sum(x => Net(x.l)) + D(C("MoneyDr")) - D(C("MoneyCr"));
+			var net = Begin(comp, ok) + Posted(comp).Where(x => ok(x.l)).Sum(x => Net(x.l)) + D(C("MoneyDr")) - D(C("MoneyCr"));
 			Must(net * Sign(a) >= 0, "科目[" + code + " " + G(a, "Name") + "]余额将出现赤字，是否继续？");
 		}
 

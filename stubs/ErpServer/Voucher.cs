@@ -137,7 +137,7 @@ namespace ZENLEREX.Win.Common
 				S(m, "VoucherTranMainID", G(h, "VoucherTranMainID"));
 				S(m, "Maker", Or(G(h, "Maker"), Me));
 				S(m, "ErrorFlag", "False");
-				if (temp != null) S(temp, "VouchId", id);
+				if (temp != null) { S(temp, "VouchId", id); S(temp, "VoucherCode", code); }
 			}
 			else S(m, "Modifier", Me);
 			S(m, "CompanyID", comp);
@@ -179,7 +179,7 @@ namespace ZENLEREX.Win.Common
 			Must(G(m, "Checker") == "", "已审核的凭证不能删除！");
 			Must(G(m, "ErrorFlag") != "True", "已标错的凭证不能删除！");
 			foreach (var r in Lines(m).Concat(R("RelatedBill").Where(b => G(b, "VoucherMainID") == id)).ToList()) r.Delete();
-			foreach (var t in R("TempVoucherMain").Where(t => G(t, "VouchId") == id).ToList()) S(t, "VouchId", "0");
+			foreach (var t in R("TempVoucherMain").Where(t => G(t, "VouchId") == id).ToList()) { S(t, "VouchId", "0"); S(t, "VoucherCode", ""); }
 			m.Delete();
 		}
 
@@ -209,15 +209,12 @@ namespace ZENLEREX.Win.Common
 			string op = G(o, "Option"), who = Or(G(o, "Checker"), Me);
 			Must(op == "3" || op == "4", "未知的审核选项：" + op);
 			bool check = op == "3", mnc = Opt("Cwzz_MakerNotChecker") == "1";
-			int n = 0;
 			foreach (var m in Matching().ToList())
 				if (check ? G(m, "Checker") == "" && G(m, "ErrorFlag") != "True" && !(mnc && G(m, "Maker") == who) : G(m, "Checker") == who)
 				{
 					S(m, "Checker", check ? who : "");
 					S(m, "CheckDate", check ? Today : "");
-					n++;
 				}
-			Put(Out("ReturnTable", "Count"), n.ToString());
 		}
 
 		void Casher()

@@ -14,7 +14,7 @@ namespace ZENLEREX.Win.Common
 	{
 		class Refuse : Exception { public Refuse(string m) : base(m) { } }
 		static readonly CultureInfo IC = CultureInfo.InvariantCulture;
-		static readonly string[] Refs = { "Company", "User", "VouchClass", "Account", "Customer", "Supplier", "Dept", "Person", "Project", "SettleStyle", "ForeignCurr", "ItemClass", "Item", "CashFlowItem" };
+		static readonly string[] Refs = { "Company", "User", "VouchClass", "Account", "Customer", "Supplier", "Dept", "Person", "Project", "SettleStyle", "ForeignCurr", "ItemClass", "Item", "CashFlowItem", "AllAccount" };
 		// output name column <- "code column, reference table"
 		static readonly Dictionary<string, string> Names = new Dictionary<string, string> {
 			["AccName"] = "AccCode Account", ["ForeignCurrName"] = "ForeignCurrCode ForeignCurr", ["SSName"] = "SSCode SettleStyle",
@@ -29,6 +29,8 @@ namespace ZENLEREX.Win.Common
 
 		public string UserCode { get; set; }
 		string Me => UserCode ?? "";
+		// the session's company, used where a request names none
+		public string CompanyID { get; set; }
 
 		public ZENLEREXWebService(string dataFile)
 		{
@@ -136,7 +138,8 @@ namespace ZENLEREX.Win.Common
 			Must(Refs.Contains(n), "未知的参照：" + n);
 			var t = Out("ReturnTable", "Code,Name" + (n == "Account" ? ",AccName,BalanceOri,ForeignFlag,AccForeignCurrCode,UnitName"
 				: n == "ForeignCurr" ? ",Rate" : n == "Item" ? ",ItemClassCode" : n == "CashFlowItem" ? ",CashItemName" : ""));
-			foreach (var r in R(n).Where(x => (code == "" || G(x, "Code") == code) && (n != "Account" || Leaf(G(x, "Code")))))
+			// AllAccount: any account of the chart; Account: leaf accounts only
+			foreach (var r in R(n == "AllAccount" ? "Account" : n).Where(x => (code == "" || G(x, "Code") == code) && (n != "Account" || Leaf(G(x, "Code")))))
 				Put(t, t.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Select(c =>
 					(object)(c == "AccName" || c == "CashItemName" ? G(r, "Name") : c == "ForeignFlag" ? Bool(G(r, c)) : G(r, c))).ToArray());
 		}
