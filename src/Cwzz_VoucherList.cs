@@ -369,7 +369,7 @@ namespace ZENLEREX.Client.Cwzz
 					AddRowOperation();
 					break;
 				case Keys.F:
-					if(((Control.ModifierKeys & Keys.Control) != Keys.Control) || (!BrowseButton.Enabled)) return;
+					if(((Control.ModifierKeys & Keys.Control) != Keys.Control) || (!QueryButton.Enabled)) return;
 					QueryButtonOperation(true);
 					break;
 				case Keys.C:

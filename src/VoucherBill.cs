@@ -108,9 +108,9 @@ namespace ZENLEREX.Client.Cwzz
 
             //按操作号查询临时凭证数据
             DataTable dTable = GetVoucherTempData(OperationNo);
-            // With no temporary rows the constructor stops early. VoucherBill_Load then shows a
-            // message and disposes the form, because VoucherTempCount is still 0.
-            VoucherTempCount = dTable.Rows.Count;
+            // With no temporary rows, or when the query fails, the constructor stops early.
+            // VoucherBill_Load then shows a message and disposes the form, because VoucherTempCount is still 0.
+            VoucherTempCount = dTable == null ? 0 : dTable.Rows.Count;
             if (VoucherTempCount <= 0) return;
 
             DataTable QueryCondition = new DataTable("QueryCondition");
@@ -122,9 +122,9 @@ namespace ZENLEREX.Client.Cwzz
             dRow["Value"] = dTable.Rows[0]["VoucherMainID"];
             QueryCondition.Rows.Add(dRow);
 
-            // The server can return the literal text "null" for a missing TransID. That text is
-            // treated the same as absent, and "0" is used instead.
-            if (dTable.Rows[0]["TransID"] != null && dTable.Rows[0]["TransID"].ToString().Trim() != "null")
+            // The server can return the literal text "null" or a database null for a missing TransID.
+            // Both are treated the same as absent, and "0" is used instead.
+            if (dTable.Rows[0]["TransID"] != null && dTable.Rows[0]["TransID"] != DBNull.Value && dTable.Rows[0]["TransID"].ToString().Trim() != "null")
                 VoucherTranMainID = dTable.Rows[0]["TransID"].ToString().Trim();
             else
                 VoucherTranMainID = "0";
@@ -757,6 +757,7 @@ namespace ZENLEREX.Client.Cwzz
 
                             }
                         }
+                        VouAssistant.Dispose();
 
                         DisplayAssistInfomation(CurrentRow);
                     }
@@ -968,6 +969,7 @@ namespace ZENLEREX.Client.Cwzz
                                 }
                             }
                         }
+                        VouAssistant.Dispose();
 
 
                     }
@@ -1045,14 +1047,14 @@ namespace ZENLEREX.Client.Cwzz
 
 		/// <summary>
 		/// Enter handler: when leaving the credit column, the summary is copied down into the next
-		/// row if that row's summary is empty. The row CurrentRow+1 must exist in the grid.
+		/// row if that row's summary is empty. On the grid's last row there is no next row.
 		/// </summary>
 		private void ChangeNextDigest(int CurrentRow)
 		{
 			GridInput InputGrid=(GridInput)this.FindControl(GridInputName);
 			if(InputGrid.Cols[InputGrid.Col].Name=="MoneyCR")
 			{
-				if(this.OperationState==0 || this.OperationState==1)	//增加修改
+				if((this.OperationState==0 || this.OperationState==1) && CurrentRow+1 < InputGrid.Rows.Count)	//增加修改
 				{
 					if(InputGrid.Rows[CurrentRow+1]["Digest"]==null || InputGrid.Rows[CurrentRow+1]["Digest"].ToString().Trim()=="")
 					{
@@ -1716,14 +1718,13 @@ namespace ZENLEREX.Client.Cwzz
 		private void VoucherBill_InputGridBeforeInsertRow(object sender, GridInput.RowChangeEventArgs e)
 		{
 			// Refuses an insert when a bank-reconciled entry lies at or below the insert point.
-			// The scan stops at the first row whose flag is null, so only a run of flagged rows is
-			// checked.
+			// Rows whose flag is null are passed over, so every row below is checked.
 			GridInput InputGrid=(GridInput)sender;
 			int CurrentRow=e.Row;
 			for(int i=CurrentRow;i<InputGrid.AvailabilityDataRows+1;i++)
 			{
 				if(InputGrid[i,"BankAuditFlag"]==null)
-					return;
+					continue;
 				if(InputGrid[i,"BankAuditFlag"]!=null && InputGrid[i,"BankAuditFlag"].ToString().Trim().ToUpper()=="TRUE")
 				{
 					MessageWindow.Show("其后存在已经参与银行对帐的分录,不能插入！",
@@ -2160,7 +2161,7 @@ namespace ZENLEREX.Client.Cwzz
             IsBalance = false;
 
             //分析金额，检查输入是否有效
-            if (!base.BillDataValidity()) return;
+            if (!base.BillDataValidity()) { IsBalance = true; return; }
             IsBalance = true;
 
 			decimal SumDr,SumCr;   
@@ -3389,8 +3390,9 @@ namespace ZENLEREX.Client.Cwzz
 					return false;
 				}
 			}
-			catch
+			catch(Exception MyException)
 			{
+				MessageWindow.Show(MyException.Message.ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 				return false;
 			}
 		}
@@ -3484,7 +3486,7 @@ namespace ZENLEREX.Client.Cwzz
             else
 			    AccCode=_GridInput[iRowBeforeChange,"AccCode"].ToString().Trim();
 			//判断借贷金额为零的情况，借贷金额都为零则不用查余额，零方向是允许的。
-			if((MoneyDr!=0 || MoneyCr!=0) && (AccCode != "" || AccCode != null))
+			if((MoneyDr!=0 || MoneyCr!=0) && (AccCode != "" && AccCode != null))
 			{
 				if(!this.BalanceOperation(MoneyDr,MoneyCr,AccCode,RowMessage))
 				{

@@ -177,6 +177,10 @@ namespace ZENLEREX.Tests
 			g.Col = g.Cols["MoneyCR"].Index;
 			Ui.Raise(g, "OnKeyDown", new KeyEventArgs(Keys.Enter));
 			Assert.Equal("测试摘要", g[2, "Digest"]);
+			// on the sum row, the grid's last row, there is no next line to fill
+			g.Row = g.Rows.Count - 1;
+			g.Col = g.Cols["MoneyCR"].Index;
+			Ui.Raise(g, "OnKeyDown", new KeyEventArgs(Keys.Enter));
 			g.Focus();
 			Ui.Type(g, 3, "AccCode", "6001");
 			g.Row = 3;
