@@ -1412,103 +1412,103 @@ namespace ZENLEREX.Client.Cwzz
 		/// <returns></returns>
 		public string ChangeMoneyToChinese(decimal MoneyValue)
 		{
-			string Zdx = ""; //定义大写子串为空
-			string Dwx = "";     //定义单位串
-			string Jex = "";     //用于截取String的子串
+			string DigitChars = ""; //定义大写子串为空
+			string UnitChars = "";     //定义单位串
+			string AmountText = "";     //用于截取String的子串
 			// Worked example for 123.45: the text is "123.45", six characters long, so the length
-			// check passes. After the dot is removed the digits are "12345", Jhsdec becomes 5 and
-			// WeiSea becomes 9.
+			// check passes. After the dot is removed the digits are "12345", AmountLength becomes 5
+			// and UnitPos becomes 9.
 			string Back="";
-			int Jhsdec=0;
-			int WeiSea=0;
-			int numji=0;
-			int numzhi=0;
-			int numno=0;
+			int AmountLength=0;
+			int UnitPos=0;
+			int DigitIndex=0;
+			int DigitPos=0;
+			int ZeroCount=0;
 			//定义大写数据对应的大写数字
-			Zdx = "壹贰叁肆伍陆柒捌玖";     //定义大写子串为空
+			DigitChars = "壹贰叁肆伍陆柒捌玖";     //定义大写子串为空
 			//定义大写数据对应的单位
-			Dwx="分角元拾佰仟万拾佰仟亿拾佰仟";
+			UnitChars="分角元拾佰仟万拾佰仟亿拾佰仟";
 			//将小写转换上为字串
-			Jex=MoneyValue.ToString("###.00");
+			AmountText=MoneyValue.ToString("###.00");
 			//取字符串的长度
-			Jhsdec=Jex.Length;
+			AmountLength=AmountText.Length;
 
 			// Sixteen or more characters would need units beyond the end of the unit string. The
 			// unit string covers twelve integer digits plus the jiao and fen places. Amounts below
 			// one fen, including zero and negatives, give an empty string.
-			if(Jhsdec>=16 || MoneyValue<(decimal)0.01)
+			if(AmountLength>=16 || MoneyValue<(decimal)0.01)
 			{
 				return "";
 			}
 			//去小数点,最小数变为分,原小数精度扩大100倍
-			Jex=Jex.Replace(".","");
+			AmountText=AmountText.Replace(".","");
 			//读整书点数
-			Jhsdec=Jhsdec-1;
+			AmountLength=AmountLength-1;
 
-			//计算WeiSea代码对应位的数字代码
-			WeiSea=(Jhsdec*2)-1;
+			//计算最高位单位在单位串中的位置
+			UnitPos=(AmountLength*2)-1;
 			// Each digit is turned into a 1-based position in the digit string: a digit d gives
 			// 2d-1, so a zero gives -1. SubStringByte works in UTF-16 bytes, two bytes per
-			// character, so the byte offset numzhi-1 lands on the character for d.
-			numzhi=int.Parse(Jex.Substring(0,1))*2-1;
+			// character, so the byte offset DigitPos-1 lands on the character for d.
+			DigitPos=int.Parse(AmountText.Substring(0,1))*2-1;
 			// An amount below one yuan formats with no integer digit, for example ".50". Its
 			// length is 3, and a leading zero then writes nothing.
-			if(Jhsdec==3 && numzhi<0)
+			if(AmountLength==3 && DigitPos<0)
 				Back="";
-			else if(numzhi>0)
-				Back=SubStringByte(Zdx,numzhi-1,2)+SubStringByte(Dwx,WeiSea-1,2);
+			else if(DigitPos>0)
+				Back=SubStringByte(DigitChars,DigitPos-1,2)+SubStringByte(UnitChars,UnitPos-1,2);
 			
 			//第二位开始往后扫瞄
-			numji=2;
-			// WeiSea moves down two bytes per digit, so it always points at the unit of the digit
+			DigitIndex=2;
+			// UnitPos moves down two bytes per digit, so it always points at the unit of the digit
 			// now being scanned.
-			WeiSea-=2;
+			UnitPos-=2;
 			bool found=true;
-			while(numji<=Jhsdec && found!=false)
+			while(DigitIndex<=AmountLength && found!=false)
 			{
-				numzhi=int.Parse(Jex.Substring(numji-1,1))*2-1;
-				if(numzhi>0)
+				DigitPos=int.Parse(AmountText.Substring(DigitIndex-1,1))*2-1;
+				if(DigitPos>0)
 				{
-					Back=Back+SubStringByte(Zdx,numzhi-1,2)+SubStringByte(Dwx,WeiSea-1,2);
-					numji=numji+1;
-					WeiSea-=2;
+					Back=Back+SubStringByte(DigitChars,DigitPos-1,2)+SubStringByte(UnitChars,UnitPos-1,2);
+					DigitIndex=DigitIndex+1;
+					UnitPos-=2;
 				}
 				else
 				{
-					numno=0;
-					while(numzhi<0)
+					ZeroCount=0;
+					while(DigitPos<0)
 					{
-						// While a run of zeros is being skipped, numno counts the zero digits
+						// While a run of zeros is being skipped, ZeroCount counts the zero digits
 						// scanned below the twelfth unit position of amounts with at least eleven
 						// characters. Up to three of them still let the unit at position 13 be
 						// written at the end of a group of four digits.
-						if(Jhsdec>=11 && WeiSea<21)
-							numno=numno+1;
+						if(AmountLength>=11 && UnitPos<21)
+							ZeroCount=ZeroCount+1;
 
 						// The units at positions 5, 13 and 21 begin a digit group. They are
 						// written even when their digit is zero, so that the group's magnitude is
 						// still shown.
-						if(WeiSea==5 ||(WeiSea==13 && numno<=3)||WeiSea==21)
-							Back=Back+SubStringByte(Dwx,WeiSea-1,2);
+						if(UnitPos==5 ||(UnitPos==13 && ZeroCount<=3)||UnitPos==21)
+							Back=Back+SubStringByte(UnitChars,UnitPos-1,2);
 						
 						
-						// WeiSea 1 is the last place of the amount. A zero there ends the text
+						// UnitPos 1 is the last place of the amount. A zero there ends the text
 						// with "整" and stops the outer loop.
-						if(WeiSea==1)
+						if(UnitPos==1)
 						{
 							Back=Back+"整";
 							found=false;
 							break;
 						}
-						numji=numji+1;
-						WeiSea-=2;
+						DigitIndex=DigitIndex+1;
+						UnitPos-=2;
 						
-						numzhi=int.Parse(Jex.Substring(numji-1,1))*2-1;
+						DigitPos=int.Parse(AmountText.Substring(DigitIndex-1,1))*2-1;
 						// A nonzero digit after a run of zeros gets a single "零" between them,
 						// however long the run is.
-						if(numzhi>0)
+						if(DigitPos>0)
 						{
-							if(Jhsdec==3)
+							if(AmountLength==3)
 								Back=Back+"零";
 							else
 								Back=Back+"零";
@@ -1521,13 +1521,13 @@ namespace ZENLEREX.Client.Cwzz
 
 			// When a "角" follows, the "零" after the first "元" is removed, so the yuan part runs
 			// straight into the jiao part; before a lone "分" the "零" stays.
-			int codeO=Back.IndexOf("元",0)+1;
-			int codeR=Back.IndexOf("角",0)+1;
-			if(codeO!=0&codeR!=0)
+			int YuanPos=Back.IndexOf("元",0)+1;
+			int JiaoPos=Back.IndexOf("角",0)+1;
+			if(YuanPos!=0&JiaoPos!=0)
 			{
-				int codeC=Back.IndexOf("零",codeO);
-				if(codeC!=-1)
-					Back=Back.Remove(codeC,1);
+				int ZeroPos=Back.IndexOf("零",YuanPos);
+				if(ZeroPos!=-1)
+					Back=Back.Remove(ZeroPos,1);
 			}
 			return Back;
 
