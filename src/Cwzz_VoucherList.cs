@@ -106,7 +106,7 @@ namespace ZENLEREX.Client.Cwzz
 																											this.ExitButton});
 			this.toolBarBase.Name = "toolBarBase";
 			this.toolBarBase.Size = new System.Drawing.Size(896, 43);
-			this.toolBarBase.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.BaseSettoolBar_ButtonClick);
+			this.toolBarBase.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBarBase_ButtonClick);
 			// 
 			// imageListBase
 			// 
@@ -312,7 +312,7 @@ namespace ZENLEREX.Client.Cwzz
 		{
 			BrowseRowOperation((int)Operation.BrowseRow,false);
 		}
-		private void BaseSettoolBar_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		private void toolBarBase_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
 		{
 			// Separators have no Tag and are ignored.
 			if(e.Button.Tag == null) return;
@@ -661,7 +661,7 @@ namespace ZENLEREX.Client.Cwzz
 		/// 整理多余文字
 		/// </summary>
 		/// <param name="SubTable">往来单位和摘要截取多余文字后的数据</param>
-		private void ReturnTable(DataTable SubTable, out DataTable dt)
+		private void WrapLongText(DataTable SubTable, out DataTable dt)
 		{
 			// Wraps AccName every 19 characters and Digest every 20 characters with "\n". For
 			// example, a 45-character Digest becomes 20 + "\n" + 20 + "\n" + 5, while one of
@@ -748,7 +748,7 @@ namespace ZENLEREX.Client.Cwzz
 			// carries it.
 			SubTable.TableName = "BillSubDataTable";
 			//处理往来单位和摘要过长的情况
-			ReturnTable(SubTable, out SubTable);
+			WrapLongText(SubTable, out SubTable);
 			
 			pub.Print = false;
 			DataSet DataSource = pub.GetData(this, "PageHeaderDataSource");

@@ -272,17 +272,17 @@ namespace ZENLEREX.Client.Cwzz
 
 				try
 				{
-					Object [] QueryState = new object[1]{1};
+					Object [] QueryStateParameter = new object[1]{1};
 					MyType.InvokeMember("QueryState",BindingFlags.DeclaredOnly | 
-						BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |BindingFlags.SetProperty, null, MyObject, QueryState);
+						BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |BindingFlags.SetProperty, null, MyObject, QueryStateParameter);
 				}
 				catch
 				{}
 
 				//设置单据编码
-				Object [] BillIdCodeCode = new object [1]{BillCode};
+				Object [] BillIdNumberCodeParameter = new object [1]{BillCode};
 				MyType.BaseType.InvokeMember("BillIdNumberCode",BindingFlags.DeclaredOnly | 
-					BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |BindingFlags.SetProperty, null, MyObject, BillIdCodeCode);
+					BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |BindingFlags.SetProperty, null, MyObject, BillIdNumberCodeParameter);
 
 				//设置父窗体
 				Object [] MdiParentParameter = new object [1]{this.MdiParent};

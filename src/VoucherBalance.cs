@@ -385,7 +385,7 @@ namespace ZENLEREX.Client.Cwzz
 				// must return at least one row in each.
 				FindControl("lblAccCode").Text = AccCode + " -- " + ReturnDataSet.Tables["ReturnNameTable"].Rows[0]["AccName"].ToString().Trim();
 				FindControl("lblAccUnit").Text = ReturnDataSet.Tables["ReturnNameTable"].Rows[0]["UnitName"].ToString().Trim();
-				FindControl("lblCurrName").Text = ReturnDataSet.Tables["ReturnnameTable"].Rows[0]["ForeignCurrName"].ToString().Trim();
+				FindControl("lblCurrName").Text = ReturnDataSet.Tables["ReturnNameTable"].Rows[0]["ForeignCurrName"].ToString().Trim();
 				// The period label is the year, a dot, then the period, both taken from the first
 				// data row.
 				FindControl("lblKjQj").Text = ReturnDataSet.Tables["BillMainDataTable"].Rows[0]["KjYear"].ToString().Trim() + "." + 

@@ -759,7 +759,7 @@ namespace ZENLEREX.Client.Cwzz
                         }
                         VouAssistant.Dispose();
 
-                        DisplayAssistInfomation(CurrentRow);
+                        DisplayAssistInformation(CurrentRow);
                     }
                     // Without a currency code, every foreign-currency field of the row is cleared
                     // together, so no rate or foreign amount is left behind.
@@ -1022,9 +1022,9 @@ namespace ZENLEREX.Client.Cwzz
 		}
 
 		/// <summary>
-		/// 更新分录的金额
+		/// 当前分录摘要为空时复制上一分录的摘要
 		/// </summary>
-		private void ChangeCellMoney()
+		private void ChangeCurrentDigest()
 		{
 			GridInput InputGrid=(GridInput)this.FindControl(GridInputName);
 			if(InputGrid.Cols[InputGrid.Col].Name=="Digest")
@@ -1157,7 +1157,7 @@ namespace ZENLEREX.Client.Cwzz
 		/// 显示辅助核算数据
 		/// </summary>
 		/// <returns></returns>
-		private void DisplayAssistInfomation(int CurrentRow) 
+		private void DisplayAssistInformation(int CurrentRow) 
 		{
 			string strDisplay="";
 			string sValue,sShowStr;
@@ -1817,7 +1817,7 @@ namespace ZENLEREX.Client.Cwzz
 			if(e.Row==0)
 				return;
 
-			DisplayAssistInfomation(e.Row);
+			DisplayAssistInformation(e.Row);
 			GridInput InputGrid=(GridInput)sender;
 			JudgeGridRowCol(InputGrid,e.Row);
 		}
@@ -2737,7 +2737,7 @@ namespace ZENLEREX.Client.Cwzz
                     DetailQueryButtonOperation();
                     break;
                 case "CommonVoucherButton":		//常用凭证
-                    CommonVoucherButtonOperiation();
+                    CommonVoucherButtonOperation();
                     break;
             }
 		}
@@ -2977,7 +2977,7 @@ namespace ZENLEREX.Client.Cwzz
 					this.ChangeNextDigest(InputGrid.Row);
 					break;
 				case Keys.F9 :
-					this.ChangeCellMoney();
+					this.ChangeCurrentDigest();
 					break;
 				case Keys.Space ://借贷平衡
 				case Keys.Oemplus :
@@ -2986,7 +2986,7 @@ namespace ZENLEREX.Client.Cwzz
 				// ProcessKey arrives while an input method editor is active. It runs both the
 				// summary fill and the balance fill.
 				case Keys.ProcessKey:
-					this.ChangeCellMoney();
+					this.ChangeCurrentDigest();
 					this.EqualMoney();
 					break;	
 				case Keys.F10 :
@@ -3031,7 +3031,7 @@ namespace ZENLEREX.Client.Cwzz
 			return true;
 		}
         /// <summary>
-        /// 绚查明细帐
+        /// 联查明细帐
         /// </summary>
         private void DetailQueryButtonOperation()
         {
@@ -3214,7 +3214,7 @@ namespace ZENLEREX.Client.Cwzz
 		/// <summary>
 		/// 取当前窗口的常用凭证
 		/// </summary>
-		private void CommonVoucherButtonOperiation()
+		private void CommonVoucherButtonOperation()
 		{
 			if(this.OperationState==0 && !this.Copy)
 			{
@@ -3507,7 +3507,7 @@ namespace ZENLEREX.Client.Cwzz
 		/// account name joined with the customer, department, project and person names of the entry
 		/// in the same position.
 		/// </summary>
-		private void PrinButtonOperation(bool PrivewPrint)
+		private void PrinButtonOperation(bool PrintView)
 		{
 			CommonProcess Proc=new CommonProcess();
 			
@@ -3568,7 +3568,7 @@ namespace ZENLEREX.Client.Cwzz
 			string strTitle = PrintModelSelected.Trim();
 			// Nothing is printed when no print model is selected.
 			if(strTitle != "")
-				Proc.ShowPrint(strTitle,this,FindControl(GridInputName),PrivewPrint,true);
+				Proc.ShowPrint(strTitle,this,FindControl(GridInputName),PrintView,true);
 		}
 
         /// <summary>
@@ -3576,7 +3576,7 @@ namespace ZENLEREX.Client.Cwzz
         /// </summary>
         /// <param name="SubTable"></param>
         /// <param name="dt"></param>
-        private void ReturnTable(DataTable SubTable, out DataTable dt)
+        private void WrapLongText(DataTable SubTable, out DataTable dt)
         {
             try
             {

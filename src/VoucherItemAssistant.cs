@@ -52,7 +52,7 @@ namespace ZENLEREX.Client.Cwzz
 			InputControlsStylesCode = "Cwzz_VoucherItemAssistant";
 			this.Name = "VoucherAssistant";
 			this.Text = "凭证--辅助核算窗体";
-			this.Load += new System.EventHandler(this.VoucherAssistant_Load);
+			this.Load += new System.EventHandler(this.VoucherItemAssistant_Load);
 
 		}
 
@@ -97,7 +97,7 @@ namespace ZENLEREX.Client.Cwzz
 			int[] Top=new int[50];
 			// This is the form's original height; it is used below to keep the form vertically
 			// centred after resizing.
-			int origBottom=this.Height,j;
+			int FormHeight=this.Height,j;
 			int n=0,maxy=0;
 			for (j=0;j<All.Count;j++)
 			{
@@ -162,7 +162,7 @@ namespace ZENLEREX.Client.Cwzz
 			this.Height=maxy+100;
 			// Shifts Top by half the height change, e.g. shrinking from 300 to 200 moves the form
 			// down 50.
-			this.Top+=(origBottom-this.Height)/2;
+			this.Top+=(FormHeight-this.Height)/2;
 		}
 
 		//填充辅助数据
@@ -336,7 +336,7 @@ namespace ZENLEREX.Client.Cwzz
 
 		#region 事件过程
 		//窗体装载
-		private void VoucherAssistant_Load(object sender, System.EventArgs e)
+		private void VoucherItemAssistant_Load(object sender, System.EventArgs e)
 		{
 			// Must run before GetDisplayItem, because it writes the values that FillAssistData
 			// then shows.
