@@ -418,7 +418,7 @@ namespace ZENLEREX.Client.Cwzz
 			// Checks for assigned cash flow first. In that case anything but Yes cancels;
 			// otherwise only No cancels.
 			QueryDataSet.Tables.Add(QueryConditionDataTable);
-			DataSet ReturnDataSet = new DataSet();
+			DataSet ReturnDataSet;
 			if(StaticVariable.sZENLEREXWebService.Execute(QueryDataSet, out ReturnDataSet))
 			{
 				if (ReturnDataSet.Tables.Contains("HasCashTable") && (ReturnDataSet.Tables["HasCashTable"].Rows.Count > 0))
@@ -441,7 +441,6 @@ namespace ZENLEREX.Client.Cwzz
 			// Copy() is needed because the original condition table still belongs to the first
 			// QueryDataSet, and a DataTable can be in only one DataSet at a time.
 			QueryDataSet.Tables.Add(QueryConditionDataTable.Copy());
-			ReturnDataSet = new DataSet();
 			if (StaticVariable.sZENLEREXWebService.Execute(QueryDataSet, out ReturnDataSet))
 			{
 				// The list reloads only if a query has been run before.
@@ -549,16 +548,14 @@ namespace ZENLEREX.Client.Cwzz
 				// Preview sends every listed voucher ID in one request and shows them as a single
 				// preview.
 				strCondition = ConPrintViewCondition();
-				DataSet print = new DataSet();
 				if(strCondition == "") return;
-				print = ConPrintQuery(strCondition);
+				DataSet print = ConPrintQuery(strCondition);
 				if(print == null) return;
 				DataTable print_tb = print.Tables["ReturnSubTable"].Copy();
 				PrintData(print_tb,PrintView);
 			}
 			else
 			{
-				DataSet print = new DataSet();
 				// Printing makes one server request and one print job per grid row that has a
 				// VoucherDate, so a voucher with several rows prints once per row. The first
 				// failure stops the loop and leaves the later vouchers unprinted.
@@ -568,7 +565,7 @@ namespace ZENLEREX.Client.Cwzz
 					{
 						strCondition = ConPrintCondition(i);
 						if(strCondition == "") return;
-						print = ConPrintQuery(strCondition);
+						DataSet print = ConPrintQuery(strCondition);
 						if(print == null) return;
 						DataTable print_tb = print.Tables["ReturnSubTable"].Copy();
 						PrintData(print_tb,PrintView);
@@ -645,7 +642,7 @@ namespace ZENLEREX.Client.Cwzz
 				QueryCondition.Rows.Add(dr);
 			}
 			QueryDataSet.Tables.Add(QueryCondition);
-			DataSet ds = new DataSet();
+			DataSet ds;
 			if(StaticVariable.sZENLEREXWebService.Execute(QueryDataSet, out ds)) //连接服务器取数据
 			{
 				return ds;
@@ -726,9 +723,8 @@ namespace ZENLEREX.Client.Cwzz
 					RecDigest = "";
 				}
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string str = ex.Message;
 			}
 			// The caller's table is changed in place, and dt gets a copy of it, which keeps the
 			// TableName.

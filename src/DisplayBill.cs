@@ -246,7 +246,7 @@ namespace ZENLEREX.Client.Cwzz
 					BindingFlags.NonPublic | BindingFlags.CreateInstance, null, null, ObjectInstance);
 
 				//窗体显示状态
-				Object [] OperationStateParameter = new object[1]{2};
+				Object [] OperationStateParameter = new object[1]{(int)Operation.BrowseRow};
 				// DeclaredOnly restricts the lookup to members declared on that exact type, so
 				// each property is set on the class that declares it, hence the BaseType steps;
 				// MdiParent is three levels up.
@@ -297,7 +297,7 @@ namespace ZENLEREX.Client.Cwzz
 			}
 			catch(Exception MyException)
 			{
-				MessageWindow.Show(MyException.Message.ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageWindow.Show(MyException.Message,StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
 		}
 	}

@@ -241,7 +241,7 @@ namespace ZENLEREX.Client.Cwzz
 			else
 			{
 				// Row 0 of VoucherOptionData must exist here.
-				if(((DataTable)(_VoucherOptionData)).Rows[0]["Account"].ToString().Trim()=="1")
+				if(_VoucherOptionData.Rows[0]["Account"].ToString().Trim()=="1")
 				{
 					MyInputText myObject=(MyInputText)FindControl("Quantity");
 					if(myObject.Visible)

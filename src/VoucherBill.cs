@@ -1079,16 +1079,16 @@ namespace ZENLEREX.Client.Cwzz
 					{
 						if(InputGrid.Cols[InputGrid.Col].Name=="MoneyDR")
 						{
-							decimal SumDr=new decimal(0);
+							decimal SumDr=0;
 							if(InputGrid.GetSumColmnValue("MoneyCR")!=null)
 								SumDr=decimal.Parse(InputGrid.GetSumColmnValue("MoneyCR").ToString());
-							decimal SumCr=new decimal(0);
+							decimal SumCr=0;
 							if(InputGrid.GetSumColmnValue("MoneyDR")!=null)
 								SumCr=decimal.Parse(InputGrid.GetSumColmnValue("MoneyDR").ToString());
-							decimal ChangedMoney=new decimal(0);
+							decimal ChangedMoney=0;
 							if(InputGrid[InputGrid.Row,"MoneyDR"]!=null)
 								ChangedMoney=decimal.Parse(InputGrid[InputGrid.Row,"MoneyDR"].ToString());
-							decimal ChangedMoney1=new decimal(0);
+							decimal ChangedMoney1=0;
 							if(InputGrid[InputGrid.Row,"MoneyCR"]!=null)
 								ChangedMoney1=decimal.Parse(InputGrid[InputGrid.Row,"MoneyCR"].ToString());
 							InputGrid[InputGrid.Row,"MoneyCR"]=null;
@@ -1105,16 +1105,16 @@ namespace ZENLEREX.Client.Cwzz
 						}
 						if(InputGrid.Cols[InputGrid.Col].Name=="MoneyCR")
 						{
-							decimal SumCr=new decimal(0);
+							decimal SumCr=0;
 							if(InputGrid.GetSumColmnValue("MoneyCR")!=null)
 								SumCr=decimal.Parse(InputGrid.GetSumColmnValue("MoneyCR").ToString());
-							decimal SumDr=new decimal(0);
+							decimal SumDr=0;
 							if(InputGrid.GetSumColmnValue("MoneyDR")!=null)
 								SumDr=decimal.Parse(InputGrid.GetSumColmnValue("MoneyDR").ToString());
-							decimal ChangedMoney=new decimal(0);
+							decimal ChangedMoney=0;
 							if(InputGrid[InputGrid.Row,"MoneyCR"]!=null)
 								ChangedMoney=decimal.Parse(InputGrid[InputGrid.Row,"MoneyCR"].ToString());
-							decimal ChangedMoney1=new decimal(0);
+							decimal ChangedMoney1=0;
 							if(InputGrid[InputGrid.Row,"MoneyDR"]!=null)
 								ChangedMoney1=decimal.Parse(InputGrid[InputGrid.Row,"MoneyDR"].ToString());
 							InputGrid[InputGrid.Row,"MoneyDR"]=null;
@@ -1369,7 +1369,6 @@ namespace ZENLEREX.Client.Cwzz
 			Option.ShowDialog();
 			// The dialog's returned table replaces the options. The voucher assist dialog and
 			// later prints read this table.
-			this.OptionTable=new DataTable();
 			this.OptionTable=Option.ReturnOptionData;
 		}
 		/// <summary>
@@ -1436,7 +1435,7 @@ namespace ZENLEREX.Client.Cwzz
 			// Sixteen or more characters would need units beyond the end of the unit string. The
 			// unit string covers twelve integer digits plus the jiao and fen places. Amounts below
 			// one fen, including zero and negatives, give an empty string.
-			if(AmountLength>=16 || MoneyValue<(decimal)0.01)
+			if(AmountLength>=16 || MoneyValue<0.01m)
 			{
 				return "";
 			}
@@ -1626,7 +1625,7 @@ namespace ZENLEREX.Client.Cwzz
 			//创建传入数据集
 			DataSet InputDataSet=new AccessDataSet().CreatInDataSet("Cwzz_Voucher_QueryTemp");
 			InputDataSet.Tables.Add(QueryCondition);
-			DataSet OutputDataSet=new DataSet();
+			DataSet OutputDataSet;
 			if(StaticVariable.sZENLEREXWebService.Execute(InputDataSet,out OutputDataSet))
 			{
 				DataTable dTable=OutputDataSet.Tables["ReturnTable"];
@@ -1660,7 +1659,7 @@ namespace ZENLEREX.Client.Cwzz
 			//创建传入数据集
 			DataSet InputDataSet=new AccessDataSet().CreatInDataSet("Cwzz_Voucher_QueryExecuteResult");
 			InputDataSet.Tables.Add(QueryCondition);
-			DataSet OutputDataSet=new DataSet();
+			DataSet OutputDataSet;
 			if(StaticVariable.sZENLEREXWebService.Execute(InputDataSet,out OutputDataSet))
 			{
 				DataTable dTable=OutputDataSet.Tables["ReturnTable"];
@@ -1682,12 +1681,10 @@ namespace ZENLEREX.Client.Cwzz
 		/// </summary>
 		private void VoucherBill_InputTextTextChangedLeave(object sender, System.EventArgs e)
 		{
-            MyInputText myInput = new MyInputText();
-			
             // Only text inputs count. Changing the voucher class or the date re-reads the
             // account-set options and, when the option is on, refills the next free voucher
             // number.
-            if (sender.GetType() == myInput.GetType())
+            if (sender.GetType() == typeof(MyInputText))
 			{			
 				if(((MyInputText)sender).Name=="VouchClassCode")
 					sClassCode=this.FindControl("VouchClassCode").Text;
@@ -1897,8 +1894,7 @@ namespace ZENLEREX.Client.Cwzz
 				//如果没有结转完成则出于提示阶段
                 if (ResultCount1 > 0)
                 {
-                    string[] strs = { "已结转 ", ResultCount.ToString(), " 张,未结转 ", ResultCount1.ToString(), " 张,请确认是否退出？" };
-                    if (MessageWindow.Show(String.Concat(strs), StaticVariable.MessageBoxTitle,
+                    if (MessageWindow.Show("已结转 " + ResultCount + " 张,未结转 " + ResultCount1 + " 张,请确认是否退出？", StaticVariable.MessageBoxTitle,
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                         e.Cancel = true;
                 }
@@ -2270,9 +2266,6 @@ namespace ZENLEREX.Client.Cwzz
             paraTable.Rows.Add(dr);
             SendDataSet.Tables.Add(paraTable);
 
-            // This copy is not used after this point.
-            DataSet CopyDataSet = SendDataSet.Copy();
-
             switch (this.OperationState)
             {
                 case 0:
@@ -2318,8 +2311,8 @@ namespace ZENLEREX.Client.Cwzz
                         if (base.SaveOperation(this.ServerUpdateOperationObjectCode, SendDataSet, out UpdateOutput))
                         {
                             base.OperationState = 2;
-                            this.FindControl("Modifier").Text = StaticVariable.OperationUserCode.ToString().Trim();
-                            this.FindControl("ModifierName").Text = StaticVariable.OperationUserName.ToString().Trim();
+                            this.FindControl("Modifier").Text = StaticVariable.OperationUserCode.Trim();
+                            this.FindControl("ModifierName").Text = StaticVariable.OperationUserName.Trim();
                         }
                         else
                         {
@@ -2497,7 +2490,7 @@ namespace ZENLEREX.Client.Cwzz
                 dr["MainID"] = this.FindControl(base.BillIDObjectCode).Text;
                 queryConditionTable.Rows.Add(dr);
 
-                DataSet OutputDataSet = new DataSet();
+                DataSet OutputDataSet;
 
                 if (base.PublicServerOperation("Cwzz_Voucher_RealVoucherMainID", queryConditionTable, out OutputDataSet))
                 {
@@ -3061,7 +3054,7 @@ namespace ZENLEREX.Client.Cwzz
                 dr["MainID"]=this.FindControl(base.BillIDObjectCode).Text;
                 queryConditionTable.Rows.Add(dr);
 
-                DataSet OutputDataSet=new DataSet();
+                DataSet OutputDataSet;
 
                 if(base.PublicServerOperation("Cwzz_Voucher_RealVoucherMainID",queryConditionTable,out OutputDataSet))
                 {
@@ -3152,10 +3145,8 @@ namespace ZENLEREX.Client.Cwzz
             ds.Tables.Add(QueryCondition);
 
             Assembly asmb=Assembly.LoadFrom( Application.StartupPath+"\\ZENLEREX.Client.Cwzz.AccDetail.dll");
-            Type objType=null;
-            object objTemp=null;
-            objType   =   asmb.GetType("ZENLEREX.Client.Cwzz.Cwzz_AccDetailList",true,true); 
-            objTemp=objType.InvokeMember(null,   BindingFlags.DeclaredOnly |   
+            Type objType=asmb.GetType("ZENLEREX.Client.Cwzz.Cwzz_AccDetailList",true,true); 
+            object objTemp=objType.InvokeMember(null,   BindingFlags.DeclaredOnly |   
                 BindingFlags.Public   |   BindingFlags.NonPublic   |   BindingFlags.Instance   |   
                 BindingFlags.CreateInstance,null,null,null);  
 
@@ -3179,8 +3170,7 @@ namespace ZENLEREX.Client.Cwzz
                 BindingFlags.Instance | BindingFlags.SetProperty,null,
                 objTemp,new object[]{this.MdiParent});
 
-            string method="Show";
-            MethodInfo m=objType.BaseType.GetMethod(method, new   Type[]   {   });   
+            MethodInfo m=objType.BaseType.GetMethod("Show", new   Type[]   {   });   
             m.Invoke(objTemp,  null);  
 
         }
@@ -3198,7 +3188,7 @@ namespace ZENLEREX.Client.Cwzz
             dr["Value"] = sVoucherMainID;
             queryConditionTable.Rows.Add(dr);
             InputDataSet.Tables.Add(queryConditionTable);
-            DataSet OutputDataSet=new DataSet();
+            DataSet OutputDataSet;
             //连接ErpServer服务器
             if(StaticVariable.sZENLEREXWebService.Execute(InputDataSet,out OutputDataSet))
             {
@@ -3219,10 +3209,8 @@ namespace ZENLEREX.Client.Cwzz
 			if(this.OperationState==0 && !this.Copy)
 			{
 				Assembly asmb=Assembly.LoadFrom( Application.StartupPath+"\\ZENLEREX.Client.Cwzz.CommonVoucher.dll");
-				Type objType=null;
-				object objTemp=null;
-				objType   =   asmb.GetType("ZENLEREX.Client.Cwzz.Cwzz_CommonVoucherList",true,true); 
-				objTemp=objType.InvokeMember(null,   BindingFlags.DeclaredOnly |   
+				Type objType=asmb.GetType("ZENLEREX.Client.Cwzz.Cwzz_CommonVoucherList",true,true); 
+				object objTemp=objType.InvokeMember(null,   BindingFlags.DeclaredOnly |   
 					BindingFlags.Public   |   BindingFlags.NonPublic   |   BindingFlags.Instance   |   
 					BindingFlags.CreateInstance,null,null,null);  
 
@@ -3230,11 +3218,8 @@ namespace ZENLEREX.Client.Cwzz
 					BindingFlags.Public   |   BindingFlags.NonPublic   |   BindingFlags.DeclaredOnly   |   BindingFlags.Instance   |   
 					BindingFlags.SetProperty,null,objTemp,new object[]{1});
 
-				
-				string method="ShowDialog";
-				object objReturnValue=null;
-				MethodInfo m=objType.BaseType.GetMethod(method, new   Type[]   {   });
-				objReturnValue=m.Invoke(objTemp,  null);
+				MethodInfo m=objType.BaseType.GetMethod("ShowDialog", new   Type[]   {   });
+				object objReturnValue=m.Invoke(objTemp,  null);
 				// The list dialog returns Cancel together with the chosen ID. A selection made
 				// earlier is kept in CommonVoucherMainID and reused.
 				if((DialogResult)objReturnValue==DialogResult.Cancel)
@@ -3263,7 +3248,7 @@ namespace ZENLEREX.Client.Cwzz
 					
 					DataSet InputDataSet=new AccessDataSet().CreatInDataSet("Cwzz_Voucher_QueryCommonVoucherOperation");
 					InputDataSet.Tables.Add(QueryCondition);
-					DataSet OutputDataSet=new DataSet();
+					DataSet OutputDataSet;
 					//连接ErpServer服务器
 					if(StaticVariable.sZENLEREXWebService.Execute(InputDataSet,out OutputDataSet))
 					{
@@ -3287,7 +3272,7 @@ namespace ZENLEREX.Client.Cwzz
 			if(this.OperationState==2)
 			{
 				Cwzz_CommonVoucherEdit MasterForm=new Cwzz_CommonVoucherEdit();
-				MasterForm.VoucherMainID=this.FindControl("VoucherMainID").Text.ToString().Trim();
+				MasterForm.VoucherMainID=this.FindControl("VoucherMainID").Text.Trim();
 				MasterForm.ShowDialog();
 			}
 
@@ -3309,9 +3294,9 @@ namespace ZENLEREX.Client.Cwzz
 
 				VoucherBalance voucherBalance=new VoucherBalance();
 				voucherBalance.CompanyID=((InputComboBox)this.FindControl("CompanyID")).SelectedValue.ToString();
-				voucherBalance.CompanyName=((InputComboBox)this.FindControl("CompanyID")).Text.ToString();
+				voucherBalance.CompanyName=((InputComboBox)this.FindControl("CompanyID")).Text;
 				voucherBalance.AccCode=InputGrid[InputGrid.RowSel,"AccCode"].ToString();
-				voucherBalance.VoucherDate=this.FindControl("VoucherDate").Text.ToString();
+				voucherBalance.VoucherDate=this.FindControl("VoucherDate").Text;
 				//显示当前选中的分录的余额
 				if(InputGrid[InputGrid.RowSel,"CusCode"]==null)
 					voucherBalance.CusCode="";
@@ -3392,7 +3377,7 @@ namespace ZENLEREX.Client.Cwzz
 			}
 			catch(Exception MyException)
 			{
-				MessageWindow.Show(MyException.Message.ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageWindow.Show(MyException.Message,StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 				return false;
 			}
 		}
@@ -3415,9 +3400,9 @@ namespace ZENLEREX.Client.Cwzz
 		/// </summary>
 		private void QueryCheckBreakVoucherCode()
 		{
-			if(this.FindControl("VouchClassCode")==null || this.FindControl("VouchClassCode").Text.ToString().Trim()=="null"||this.FindControl("VouchClassCode").Text.ToString().Trim()=="")
+			if(this.FindControl("VouchClassCode")==null || this.FindControl("VouchClassCode").Text.Trim()=="null"||this.FindControl("VouchClassCode").Text.Trim()=="")
 				return;
-			if(this.FindControl("VoucherCode")==null||this.FindControl("VoucherCode").Text.ToString().Trim()=="null"||this.FindControl("VoucherCode").Text.ToString().Trim()=="")
+			if(this.FindControl("VoucherCode")==null||this.FindControl("VoucherCode").Text.Trim()=="null"||this.FindControl("VoucherCode").Text.Trim()=="")
 				return;
 
 			DataTable QueryCondition=new DataTable("QueryCondition");
@@ -3459,7 +3444,7 @@ namespace ZENLEREX.Client.Cwzz
         /// </summary>
         private bool JudgeGridRowCol(GridInput _GridInput,int iRow)
 		{
-            string RowMessage = "第(" + System.Convert.ToString(iRow).Trim() + ")行,";//用来保存并输出错误消息
+            string RowMessage = "第(" + iRow.ToString() + ")行,";//用来保存并输出错误消息
 
 			//如果是浏览状态，则不进行判断
 			if(this.OperationState==2)
@@ -3468,15 +3453,15 @@ namespace ZENLEREX.Client.Cwzz
 
 			//明细科目检查余额是否为负数
 			
-			decimal MoneyDr=new decimal(0);
+			decimal MoneyDr=0;
             if (_GridInput[iRowBeforeChange, "MoneyDR"] == null || _GridInput[iRowBeforeChange, "MoneyDR"].ToString() == "")
-                MoneyDr = new decimal(0);
+                MoneyDr = 0;
             else
 			    MoneyDr=decimal.Parse(_GridInput[iRowBeforeChange,"MoneyDR"].ToString());
 
-			decimal MoneyCr=new decimal(0);
+			decimal MoneyCr=0;
             if (_GridInput[iRowBeforeChange, "MoneyCR"] == null || _GridInput[iRowBeforeChange, "MoneyCR"].ToString() == "")
-                MoneyCr = new decimal(0);
+                MoneyCr = 0;
             else
 			    MoneyCr=decimal.Parse(_GridInput[iRowBeforeChange,"MoneyCR"].ToString());
 
@@ -3564,8 +3549,7 @@ namespace ZENLEREX.Client.Cwzz
 			}
 
             InputComboBox meModel = (InputComboBox)this.FindControl("PrintModel");
-            string PrintModelSelected = meModel.Value;
-			string strTitle = PrintModelSelected.Trim();
+			string strTitle = meModel.Value.Trim();
 			// Nothing is printed when no print model is selected.
 			if(strTitle != "")
 				Proc.ShowPrint(strTitle,this,FindControl(GridInputName),PrintView,true);
@@ -3643,9 +3627,8 @@ namespace ZENLEREX.Client.Cwzz
                     strDisplay1 = "";
                 }
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string exStr = exp.Message;
             }
 
             dt = SubTable.Copy();

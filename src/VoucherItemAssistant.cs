@@ -251,10 +251,8 @@ namespace ZENLEREX.Client.Cwzz
 					string str_No="";
 					string str_ItemCode="";
 					string str_ItemCodeName="";
-					DataRow rw1;
-					foreach(DataRow rw2 in dt.Rows)
+					foreach(DataRow rw1 in dt.Rows)
 					{
-						rw1=rw2;
 						// Finds which slot this server row belongs to; if several flag 2 rows
 						// match, the last one wins.
 						foreach (DataRow rw in _AssistData.Rows)

@@ -63,7 +63,7 @@ namespace ZENLEREX.Client.Cwzz
 			{
 				ZENLEREX.Win.UserControl.InputCheckBox tx=(ZENLEREX.Win.UserControl.InputCheckBox)FindControl(InitTable.Columns[i].ColumnName.Trim());
 				int b =int.Parse(InitTable.Rows[0][i].ToString().Trim());
-				tx.Checked=(b==1?true:false);
+				tx.Checked=b==1;
 			}
 		}
 
@@ -77,7 +77,6 @@ namespace ZENLEREX.Client.Cwzz
 			AccessDataSet myds=new AccessDataSet();
 			DataSet myDataSet=myds.CreatInDataSet("Query");
 			CommonlyInputGetData(myDataSet);
-			_ReturnOptionData=new DataTable();
 			// The table passed in is replaced only on confirm; after cancel it still holds the
 			// input values.
 			_ReturnOptionData=myDataSet.Tables[MainTableName];
